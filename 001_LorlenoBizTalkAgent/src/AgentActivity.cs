@@ -1,0 +1,10 @@
+namespace Lorleno.BizTalk.Agent
+{
+    /// <summary>
+    /// Areas of agent work that an activity can belong to.
+    /// </summary>
+    public enum AgentActivity
+    {
+        General, Network, Security, BizTalk, PerfMon, Wmi
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using Lorleno.BizTalk.Agent.Common.Containers;
+using Lorleno.BizTalk.Agent.Common.Topology;
+using Lorleno.Sdk;
+using InoSoft.Tools;
+
+namespace Lorleno.BizTalk.Agent
+{
+    public class TopologySynchronizer : AsyncIterationRunner
+    {
+        private readonly BizTalkEnvironmentApi _api;
+        private readonly TopologyProvider _provider;
+
+        internal TopologySynchronizer(BizTalkEnvironmentApi api, int queryInterval, int updateInterval, string mgmtConnectionString)
+            : base(updateInterval)
+        {
+            _api = api;
+            _provider = new TopologyProvider(mgmtConnectionString, queryInterval);
+        }
+
+        public event Action<TopologySynchronizer, BtsNode[], Link[]> TopologyUpdated;
+
+        /// <summary>
+        /// Local timestamps go to the server, which returns the nodes that changed; only those are
+        /// read in full. Any failure skips the iteration without raising the event.
+        /// </summary>
+        protected override void RunIteration()
+        {
+            try
+            {
+                var timeStamps = _provider.GetTimeStamps();
+                var changedNodes = _api.Topology.Check(timeStamps);
+                var btsNodes = _provider.GetNodes(changedNodes);
+                var links = _provider.GetSeparateLinks();
+                // Raised after every successful iteration, whether or not anything changed.
+                OnTopologyUpdated(btsNodes, links);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void OnTopologyUpdated(BtsNode[] nodes, Link[] links)
+        {
+            TopologyUpdated?.Invoke(this, nodes, links);
+        }
+    }
+}

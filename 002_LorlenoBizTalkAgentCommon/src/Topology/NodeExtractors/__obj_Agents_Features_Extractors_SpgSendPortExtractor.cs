@@ -1,0 +1,31 @@
+using System.Linq;
+using Lorleno.BizTalk.Agent.Common.Containers;
+
+namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
+{
+    /// <summary>
+    /// Emits no nodes, only AttachTo links from each send port to its group.
+    /// </summary>
+    internal class SpgSendPortExtractor : NodeExtractor
+    {
+        public SpgSendPortExtractor(Database.DbContextManager<Database.Mgmt.MgmtContext> contextManager) : base(
+            contextManager)
+        {
+        }
+
+        public override Sdk.Link[] GetSeparateLinks()
+        {
+            // All send ports are loaded once to pick each port's node kind. Single throws if a
+            // link names a missing or duplicated port id.
+            var sps = Context.BtsSendPort.ToArray();
+            return Context.BtsSpgSendPort.Select(link => new Sdk.Link
+            {
+                From = CreateNodeId(GetSendPortType(sps.Single(sp => sp.nID == link.nSendPortID)),
+                    uuid: Context.GetSendPort(link.nSendPortID).uidGUID),
+                To = CreateNodeId("lorleno.bts.send-port-group",
+                    uuid: Context.GetSendPortGroup(link.nSendPortGroupID).uidGUID),
+                LinkType = Sdk.LinkType.AttachTo
+            }).ToArray();
+        }
+    }
+}

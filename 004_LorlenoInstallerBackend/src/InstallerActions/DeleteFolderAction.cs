@@ -1,0 +1,93 @@
+using System.IO;
+using Lorleno.Installer.Backend.Helpers;
+
+namespace Lorleno.Installer.Backend.InstallerActions
+{
+    /// <summary>
+    /// Moves the folder aside before deleting it so rollback can put it back.
+    /// </summary>
+    public sealed class DeleteFolderAction : InstallerAction
+    {
+        #region Fields
+
+        private readonly string _folderPath;
+        private bool _actionComplete;
+        private string _tmpPath;
+
+        #endregion
+
+        #region Constructors
+
+        public DeleteFolderAction(string folderPath)
+        {
+            _folderPath = folderPath;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public override string Name
+        {
+            get { return "Removing " + _folderPath; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        protected internal override void ActionI()
+        {
+            // A missing folder leaves _actionComplete false, so rollback does nothing.
+            if (!Directory.Exists(_folderPath))
+            {
+                return;
+            }
+            // The backup path reuses the name of a fresh temp file without its extension, so it
+            // does not clash with existing temp folders.
+            _tmpPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetTempFileName()));
+            try
+            {
+                // If the move fails, the folder is still deleted, with no backup.
+                FileSystemHelper.MoveDirectory(_folderPath, _tmpPath);
+            }
+            catch
+            {
+                //Unable to rollback previous directory, just remove old one.
+            }
+            FileSystemHelper.DeleteDirectory(_folderPath);
+            _actionComplete = true;
+        }
+
+        protected internal override void RollbackI()
+        {
+            if (!_actionComplete)
+            {
+                return;
+            }
+            // The flag is cleared first so a repeated rollback does not try to move the folder
+            // again.
+            _actionComplete = false;
+            FileSystemHelper.MoveDirectory(_tmpPath, _folderPath);
+            FileSystemHelper.DeleteDirectory(_tmpPath);
+        }
+
+        /// <summary>
+        /// The backup is removed on dispose; any failure is ignored.
+        /// </summary>
+        protected override void DisposeUnmanaged()
+        {
+            base.DisposeUnmanaged();
+            try
+            {
+                FileSystemHelper.DeleteDirectory(_tmpPath);
+            }
+            catch
+            {
+                //If folder still exists or not we can't help it.
+            }
+        }
+
+        #endregion
+    }
+}
