@@ -87,9 +87,9 @@ namespace Lorleno.Installer.Backend
 					OnActionProgress(Actions[i], i);
 					Actions[i].Action();
 					Actions[i].Status = InstallerStatus.Completed;
-					// A rollback started during this action ends the run without raising
-					// ActionComplete.
-					if (_state == InstallerState.InRollback)
+					// A rollback started during this action, still under way or already done on
+					// this thread, ends the run without raising ActionComplete.
+					if (_state != InstallerState.InProgress)
 					{
 						return;
 					}

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Lorleno.Installer.Backend.Enums;
 using Lorleno.Installer.Backend.Models;
+using static Lorleno.Installer.Backend.Helpers.WindowsHelper;
+using Environment = System.Environment;
 
 namespace Lorleno.Installer.Backend.Helpers
 {

@@ -1,0 +1,10 @@
+namespace Lorleno.Installer.Backend.Enums
+{
+	public enum InstallerStatus
+	{
+		NotStarted,
+		InProgress,
+		Completed,
+		Failed
+	}
+}

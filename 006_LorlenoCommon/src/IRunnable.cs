@@ -1,0 +1,14 @@
+namespace Lorleno.Common
+{
+	/// <summary>
+	/// Something that runs in the background between Start and Stop.
+	/// </summary>
+	public interface IRunnable
+	{
+		bool IsRunning { get; }
+
+		void Start();
+
+		void Stop();
+	}
+}
