@@ -45,23 +45,24 @@ namespace Lorleno.BizTalk.Agent.Common.Topology
         }
 
         /// <summary>
-        /// A reference carries exactly one part. A non-null GUID wins and btsId is dropped;
+        /// A reference carries exactly one part. A non-null GUID wins and id is dropped;
         /// otherwise the id is used, and an omitted id gives "0". For example, (host, null, 7)
-        /// gives {bts-id: "7"}. Invariant culture keeps the digits stable across locales.
+        /// or (host, id: 7) gives {bts-id: "7"}. Invariant culture keeps the digits stable across
+        /// locales.
         /// </summary>
-        protected NodeRef CreateNodeId(string type, Guid? btsGuid, int btsId = default)
+        protected NodeRef CreateNodeId(string type, Guid? uuid = null, int id = default)
         {
             return new NodeRef
             {
                 NodeType = type,
-                Parts = btsGuid != null
+                Parts = uuid != null
                     ? new Dictionary<string, string>
                     {
-                        { "bts-guid", btsGuid.Value.ToString() }
+                        { "bts-guid", uuid.Value.ToString() }
                     }
                     : new Dictionary<string, string>
                     {
-                        { "bts-id", btsId.ToString(CultureInfo.InvariantCulture) }
+                        { "bts-id", id.ToString(CultureInfo.InvariantCulture) }
                     },
             };
         }

@@ -4,15 +4,11 @@ using Lorleno.BizTalk.Agent.Common.Containers;
 namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
 {
     /// <summary>
-    /// Emits no nodes, only AttachTo links from each send port to its group.
+    /// Emits no nodes, only links between each send port and its group: an AttachTo link from the
+    /// port and a Containment link from the group.
     /// </summary>
-    internal class SpgSendPortExtractor : NodeExtractor
+    internal partial class SpgSendPortExtractor : NodeExtractor
     {
-        public SpgSendPortExtractor(Database.DbContextManager<Database.Mgmt.MgmtContext> contextManager) : base(
-            contextManager)
-        {
-        }
-
         public override Sdk.Link[] GetSeparateLinks()
         {
             // All send ports are loaded once to pick each port's node kind. Single throws if a
@@ -25,7 +21,7 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
                 To = CreateNodeId("lorleno.bts.send-port-group",
                     uuid: Context.GetSendPortGroup(link.nSendPortGroupID).uidGUID),
                 LinkType = Sdk.LinkType.AttachTo
-            }).ToArray();
+            }).Concat(GetContainmentLinks(sps)).ToArray();
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace Lorleno.BizTalk.Agent.Common.Database
+{
+    public interface IDbContextProvider<T>
+    {
+        T GetContext();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Lorleno.BizTalk.Agent.Common.Database.Mgmt.Entities
+{
+    /// <summary>
+    /// A row of bts_sendportgroup.
+    /// </summary>
+    public class BtsSendPortGroup
+    {
+        public int nID { get; set; }
+        public Guid uidGUID { get; set; }
+        public string nvcName { get; set; }
+        public int nApplicationID { get; set; }
+        public int nPortStatus { get; set; }
+        public string nvcFilter { get; set; }
+        public DateTime DateModified { get; set; }
+    }
+}
