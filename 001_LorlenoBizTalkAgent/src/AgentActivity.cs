@@ -5,6 +5,6 @@ namespace Lorleno.BizTalk.Agent
     /// </summary>
     public enum AgentActivity
     {
-        General, Network, Security, BizTalk, PerfMon, Wmi
+        Unspecified, General, Network, Security, BizTalk, PerfMon, Wmi
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Lorleno.BizTalk.Agent.Common.Containers;
+using Lorleno.Common.Helpers;
 using Lorleno.Sdk;
 
 namespace Lorleno.BizTalk.Agent
@@ -55,7 +56,7 @@ namespace Lorleno.BizTalk.Agent
 
             public NodeRef[] Check(NodeInfo[] nodes)
             {
-                return _api.HttpHelper.Post<NodeRef[]>(new Uri(_api.BizTalkApiUri, "nodes"), nodes);
+                return _api.HttpHelper.Post(new Uri(_api.BizTalkApiUri, "nodes"), nodes, JsonHelper.Deserialize<NodeRef[]>);
             }
 
             public void Send(TopologyItem[] nodes)

@@ -1,4 +1,5 @@
 using Lorleno.BizTalk.Agent.Common;
+using InoSoft.Tools;
 using Lorleno.Common;
 using Lorleno.Common.Helpers;
 using TorreRel.Tools;
