@@ -40,7 +40,7 @@ namespace Lorleno.Tests
 	}
 
 	[CollectionDefinition("stub data")]
-	public class StubDataCollection : ICollectionFixture<StubDataFixture>
+	public class StubDataCollection : ICollectionFixture<StubDataFixture>, ICollectionFixture<ServerFixture>
 	{
 	}
 }
