@@ -20,7 +20,7 @@ namespace Lorleno.Installer.Controls.ValidationRules
             ValidatesOnTargetUpdated = true;
         }
 
-        public event EventHandler<ValidationErrorEventArgs> ValidStateChanged;
+        public event EventHandler ValidStateChanged;
 
         public bool IsCritical { get; set; }
 
