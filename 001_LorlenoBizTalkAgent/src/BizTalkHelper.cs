@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using System.Management;
+using Lorleno.BizTalk.Agent.Common;
 using Lorleno.BizTalk.Agent.Common.Containers;
+using Lorleno.BizTalk.Agent.Common.Database.Mgmt;
+using Lorleno.BizTalk.Agent.Common.Topology;
 using System.Runtime.InteropServices;
 using System.Linq.Expressions;
 using Lorleno.Common.Helpers;
@@ -32,6 +35,18 @@ namespace Lorleno.BizTalk.Agent
                        State = int.Parse(hi["ServiceState"].ToString())
                    }
                   );
+        }
+
+        /// <summary>
+        /// The group's UUID as its management database (adm_Group) holds it, the key under which
+        /// the topology reports the group; null when the group or its UUID is unknown.
+        /// </summary>
+        public static Guid? GetGroupId(BizTalkGroup group)
+        {
+            var connectionStrings = BizTalkConnectionStrings.GetBizTalkConnectionStrings(group.Name);
+            return connectionStrings == null
+                ? null
+                : new MgmtContextProvider(connectionStrings.MgmtConnectionString).GetContext().GetGroup()?.UUID;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Lorleno.BizTalk.Agent;
 using Lorleno.BizTalk.Agent.Common;
 using Lorleno.Installer.Backend;
 using Lorleno.Installer.Backend.Models;
@@ -5,6 +6,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Lorleno.Installer.Controls.Core;
+using Environment = System.Environment;
 
 namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
 {

@@ -33,7 +33,7 @@ namespace Lorleno.Installer.Backend
 				var result = _btsAgent;
 				if (result == null)
 				{
-					result = new Settings("lorleno-bts-agent", Path.Combine("Northwind Software", "BizTalk Agent"), "BizTalk Agent");
+					result = new Settings("lorleno-bts-agent", Path.Combine("LORLENO Innovation", "BizTalk Agent"), "BizTalk Agent");
 					result.RequiredSpace = 2893;
 					result.ProductName = "LORLENO BizTalk Agent";
 					result.Version = new Version(5, 0, 0, 13);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Lorleno.Tests.Agent
 {
-	[Collection("agent configuration folder")]
+	[Collection("stub data")]
 	public class ConfigurationTests
 	{
 		[Fact]
@@ -70,7 +70,11 @@ namespace Lorleno.Tests.Agent
 
 			public void Dispose()
 			{
-				Directory.Delete(AgentConfiguration.ConfigDirPath, true);
+				if (Directory.Exists(AgentConfiguration.ConfigDirPath))
+				{
+					Directory.Delete(AgentConfiguration.ConfigDirPath, true);
+				}
+
 				if (Directory.Exists(_saved))
 				{
 					Directory.Move(_saved, AgentConfiguration.ConfigDirPath);

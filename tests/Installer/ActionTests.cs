@@ -102,7 +102,7 @@ namespace Lorleno.Tests.Installer
 
 			action.Action();
 			Assert.Null(action.FailureReason);
-			Assert.Equal("agent\n", File.ReadAllText(Path.Combine(destination, "bin", "agent.txt")));
+			Assert.Equal("agent\n", File.ReadAllText(Path.Combine(destination, "lib", "agent.txt")));
 			Assert.True(File.Exists(Path.Combine(destination, "readme.txt")));
 
 			action.Rollback();
