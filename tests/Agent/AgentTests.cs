@@ -92,6 +92,27 @@ namespace Lorleno.Tests.Agent
 		}
 
 		[Fact]
+		public void ServiceLogsAFailingConfigurationAndThatNoInstanceStarted()
+		{
+			var eventLog = System.IO.Path.Combine(_data.Folder, "eventlog");
+			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+			using (new ConfigurationTests.ConfigFolder())
+			{
+				System.IO.Directory.CreateDirectory(AgentConfiguration.ConfigDirPath);
+				new AgentConfiguration(System.IO.Path.Combine(AgentConfiguration.ConfigDirPath, "unknown.conf")) { HostName = _server.Uri.ToString(), BizTalkGroupName = "UnknownGroup" }.Save();
+
+				new LorlenoAgent().Start();
+
+				string Entries() => System.IO.Directory.Exists(eventLog)
+					? string.Join("\n", System.IO.Directory.GetFiles(eventLog, "*.log", System.IO.SearchOption.AllDirectories).Select(System.IO.File.ReadAllText))
+					: "";
+				var entries = WaitFor(Entries, e => e.Contains("No instances were initialized successfully."));
+				Assert.Contains("Failed to initialize connections to BizTalk databases.", entries);
+				Assert.Contains("No instances were initialized successfully.", entries);
+			}
+		}
+
+		[Fact]
 		public void InstallerRegistersTheEventSource()
 		{
 			var eventLogInstaller = new ProjectInstaller().Installers.Cast<System.Configuration.Install.Installer>()

@@ -66,7 +66,12 @@ namespace Lorleno.Tests.Agent
 			var monitor = new CountingMonitor();
 			monitor.Start();
 			var watch = Stopwatch.StartNew();
-			while (watch.Elapsed < TimeSpan.FromSeconds(10) && monitor.Attempts.Sum(a => a.Length) < 350)
+			int Sent()
+			{
+				lock (monitor.Attempts) return monitor.Attempts.Sum(a => a.Length);
+			}
+
+			while (watch.Elapsed < TimeSpan.FromSeconds(10) && Sent() < 350)
 			{
 				Thread.Sleep(20);
 			}
