@@ -10,7 +10,7 @@ CREATE TABLE adm_Host (Id INTEGER, GroupId INTEGER, Name TEXT, NTGroupName TEXT,
 INSERT INTO adm_Host VALUES
   (1, 1, 'BizTalkServerApplication', 'BizTalk Application Users', 'CONTOSO\svc-bts', '2026-01-05 10:00:00'),
   (2, 1, 'ProcessingHost', 'BizTalk Application Users', 'CONTOSO\svc-bts', '2026-01-05 10:00:00'),
-  (3, 1, 'BizTalkServerIsolatedHost', 'BizTalk Isolated Host Users', 'CONTOSO\svc-isolated', '2026-01-05 10:00:00');
+  (3, 1, 'BizTalkServerIsolatedHost', 'BizTalk Isolated Host Users', 'NT AUTHORITY\NETWORK SERVICE', '2026-01-05 10:00:00');
 
 CREATE TABLE adm_Server2HostMapping (Id INTEGER, ServerId INTEGER, HostId INTEGER);
 INSERT INTO adm_Server2HostMapping VALUES (1, 1, 1), (2, 1, 2), (3, 1, 3);
@@ -19,7 +19,7 @@ CREATE TABLE adm_HostInstance (Id INTEGER, Svr2HostMappingId INTEGER, Name TEXT,
 INSERT INTO adm_HostInstance VALUES
   (1, 1, 'Microsoft BizTalk Server BizTalkServerApplication @MACHINE@', 'CONTOSO\svc-bts', 'x86', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c51', '2026-01-05 10:00:00'),
   (2, 2, 'Microsoft BizTalk Server ProcessingHost @MACHINE@', 'CONTOSO\svc-bts', 'x64', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c52', '2026-01-05 10:00:00'),
-  (3, 3, 'Microsoft BizTalk Server BizTalkServerIsolatedHost @MACHINE@', 'CONTOSO\svc-isolated', 'x64', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c53', '2026-01-05 10:00:00');
+  (3, 3, 'Microsoft BizTalk Server BizTalkServerIsolatedHost @MACHINE@', 'NT AUTHORITY\NETWORK SERVICE', 'x64', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c53', '2026-01-05 10:00:00');
 
 CREATE TABLE adm_Adapter (Id INTEGER, Name TEXT, Capabilities INTEGER, InboundTypeName TEXT, OutboundTypeName TEXT, PropertyNameSpace TEXT, DateModified TEXT);
 INSERT INTO adm_Adapter VALUES

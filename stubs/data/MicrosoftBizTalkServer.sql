@@ -12,4 +12,4 @@ CREATE TABLE MSBTS_HostInstance (
 INSERT INTO MSBTS_HostInstance VALUES
   ('Microsoft BizTalk Server BizTalkServerApplication @MACHINE@', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c51', 'BizTalkServerApplication', 1, 4, '@MACHINE@', 'CONTOSO\svc-bts'),
   ('Microsoft BizTalk Server ProcessingHost @MACHINE@', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c52', 'ProcessingHost', 1, 1, '@MACHINE@', 'CONTOSO\svc-bts'),
-  ('Microsoft BizTalk Server BizTalkServerIsolatedHost @MACHINE@', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c53', 'BizTalkServerIsolatedHost', 2, 8, '@MACHINE@', 'CONTOSO\svc-isolated');
+  ('Microsoft BizTalk Server BizTalkServerIsolatedHost @MACHINE@', '7c1d9a2e-3b4f-4a51-9e62-0d1f2a3b4c53', 'BizTalkServerIsolatedHost', 2, 8, '@MACHINE@', 'NT AUTHORITY\NETWORK SERVICE');

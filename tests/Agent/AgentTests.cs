@@ -53,7 +53,7 @@ namespace Lorleno.Tests.Agent
 		private BizTalkEnvironmentApi Api() =>
 			new BizTalkApi(new Uri(_server.Uri, "api/"), "token").BizTalkForEnvironment(Guid.NewGuid());
 
-		private void Sql(string database, string sql)
+		private T Sql<T>(string database, string sql, Func<SqliteCommand, T> run)
 		{
 			using (var connection = new SqliteConnection($"Data Source={_data.Folder}/{database}.db"))
 			{
@@ -61,10 +61,26 @@ namespace Lorleno.Tests.Agent
 				using (var command = connection.CreateCommand())
 				{
 					command.CommandText = sql;
-					command.ExecuteNonQuery();
+					return run(command);
 				}
 			}
 		}
+
+		private void Sql(string database, string sql) => Sql(database, sql, c => c.ExecuteNonQuery());
+
+		private string[] Query(string database, string sql) => Sql(database, sql, c =>
+		{
+			var values = new List<string>();
+			using (var reader = c.ExecuteReader())
+			{
+				while (reader.Read())
+				{
+					values.Add(reader.GetString(0));
+				}
+			}
+
+			return values.ToArray();
+		});
 
 		private static T WaitFor<T>(Func<T> read, Func<T, bool> done)
 		{
@@ -83,12 +99,41 @@ namespace Lorleno.Tests.Agent
 		public void InstanceStartsForTheGroupAndRefusesAnUnknownOne()
 		{
 			var log = new RecordingLog();
-			IDisposable instance = new LorlenoAgentInstance(Configuration("BizTalkGroup"), log);
+			var configuration = Configuration("BizTalkGroup");
+			IDisposable instance = new LorlenoAgentInstance(configuration, log);
 			((LorlenoAgentInstance)instance).Start();
-			instance.Dispose();
+			try
+			{
+				// The host instance monitor's first pass looks up the group's three host instances.
+				var lookup = $"GET /api/environments/{configuration.EnvironmentId}/nodes/lorleno.bts.host-instance";
+				Assert.Equal(3, WaitFor(() => _server.Lines.Count(line => line.StartsWith(lookup)), n => n == 3));
+			}
+			finally
+			{
+				instance.Dispose();
+			}
 
 			var refused = Assert.Throws<Exception>(() => new LorlenoAgentInstance(Configuration("UnknownGroup"), log));
 			Assert.Equal("Failed to initialize connections to BizTalk databases.", refused.Message);
+		}
+
+		[Fact]
+		public void IsolatedHostWatcherSetsTheProfilerThenTheProfileLoadingOfTheHostsPool()
+		{
+			var config = System.IO.Path.Combine(_data.Folder, "applicationHost.config");
+			var watcher = new IsolatedHostWatcher(50, new RecordingLog());
+			watcher.Start();
+			try
+			{
+				string[] Variables() => Query("cimv2", @"SELECT Name FROM Win32_Environment WHERE UserName = 'NT AUTHORITY\NETWORK SERVICE'");
+				Assert.Contains("COR_ENABLE_PROFILING", WaitFor(Variables, v => v.Contains("COR_ENABLE_PROFILING")));
+				Assert.Contains("COR_PROFILER", Variables());
+				Assert.Contains("loadUserProfile=\"true\"", WaitFor(() => System.IO.File.ReadAllText(config), c => c.Contains("loadUserProfile=\"true\"")));
+			}
+			finally
+			{
+				watcher.Stop();
+			}
 		}
 
 		[Fact]
