@@ -16,10 +16,17 @@ namespace Lorleno.Installer.Agent.BizTalk
         /// </summary>
         public BizTalkInstallationData()
         {
-            Group = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", "SELECT Name FROM MSBTS_GroupSetting").Get()
-                .Cast<ManagementObject>()
-                .Select(mo => new BizTalkGroup { Name = mo["Name"].ToString() })
-                .FirstOrDefault();
+            try
+            {
+                Group = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", "SELECT Name FROM MSBTS_GroupSetting").Get()
+                    .Cast<ManagementObject>()
+                    .Select(mo => new BizTalkGroup { Name = mo["Name"].ToString() })
+                    .FirstOrDefault();
+            }
+            catch (ManagementException)
+            {
+                // Without BizTalk its WMI namespace is missing.
+            }
         }
 
         public BizTalkGroup Group { get; set; }
