@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Lorleno.BizTalk.Agent;
 using Lorleno.Installer.Agent.BizTalk.InstallerActions;
 using Lorleno.Installer.Backend;
+using Lorleno.Installer.Backend.Helpers;
 using Lorleno.Installer.Backend.InstallerActions;
 using Lorleno.Installer.Backend.Models;
 using Lorleno.Installer.Backend.Requirements;
@@ -51,17 +52,29 @@ namespace Lorleno.Installer.Agent.BizTalk
             yield return new Requirement("BizTalk group on this server", _btsData.Group != null);
         }
 
+        /// <summary>
+        /// An installed agent is uninstalled first, as its registration and running service would
+        /// refuse the new one. The folder rights are granted once ConfigUpdater made the data folder.
+        /// </summary>
         public IEnumerable<IInstallerAction> GetInstallerActions()
         {
+            if (CommonHelper.CheckIfInstalled(Settings))
+            {
+                foreach (var action in GetUninstallerActions())
+                {
+                    yield return action;
+                }
+            }
+
             foreach (var action in new ApplicationInstaller(typeof(BizTalkAgent).Assembly, AgentResource, typeof(BizTalkAgent).Assembly.Location, Settings))
             {
                 yield return action;
             }
 
             yield return new ServiceInstaller<ProjectInstaller>(Settings, _installationData.WindowsUser);
-            yield return new AddFileSystemPermissions(_installationData.WindowsUser.UserName, Settings);
             yield return new TokenRequester(AgentInfo, _installationData, _btsData, () => System.Environment.MachineName);
             yield return new ConfigUpdater(_btsData, _installationData, Settings);
+            yield return new AddFileSystemPermissions(_installationData.WindowsUser.UserName, Settings);
             yield return new RegistryUpdater();
             yield return new IsolatedHostRegister();
             yield return new HostRestarter();
