@@ -1,6 +1,7 @@
 // Stand-in for the LORLENO monitoring service, a server that can't be had here. Started as
-// `mono LorlenoServer.exe PORT`, it listens on 127.0.0.1:PORT, answers every call the agent makes,
-// keeps per environment what it is sent, and prints one line per request: method, path, item count.
+// `mono LorlenoServer.exe PORT`, it listens on 127.0.0.1:PORT, answers every call the agent makes
+// and the installer's environment list and creation, keeps per environment what it is sent, and
+// prints one line per request: method, path, item count.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +48,12 @@ namespace LorlenoServer
         {
             var request = context.Request;
             var segments = request.Url.AbsolutePath.Trim('/').Split('/');
+            if (request.Headers["Authorization"] != null && string.Join("/", segments) == "api/environments")
+            {
+                HandleEnvironments(context);
+                return;
+            }
+
             if (request.Headers["Authorization"] == null || segments.Length < 4 || segments[0] != "api" || segments[1] != "environments")
             {
                 Reply(context, 401, null, 0);
@@ -93,6 +100,29 @@ namespace LorlenoServer
             }
 
             Reply(context, 404, null, 0);
+        }
+
+        /// <summary>
+        /// The installer's api/environments: GET lists the environments created here, POST creates
+        /// one from its model and answers the model with its new Id.
+        /// </summary>
+        private static void HandleEnvironments(HttpListenerContext context)
+        {
+            lock (Environments)
+            {
+                if (context.Request.HttpMethod == "POST")
+                {
+                    var model = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
+                    var id = Guid.NewGuid().ToString();
+                    model["Id"] = id;
+                    Environments[id] = new Environment { Model = model };
+                    Reply(context, 200, model, 1);
+                    return;
+                }
+
+                var models = Environments.Values.Where(e => e.Model != null).Select(e => e.Model).ToArray();
+                Reply(context, 200, new JArray(models), models.Length);
+            }
         }
 
         /// <summary>
@@ -164,6 +194,7 @@ namespace LorlenoServer
             public readonly List<JToken> Links = new List<JToken>();
             public readonly List<JToken> StatPoints = new List<JToken>();
             public readonly List<JToken> Messages = new List<JToken>();
+            public JObject Model;
         }
     }
 }

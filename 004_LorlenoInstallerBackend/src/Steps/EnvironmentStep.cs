@@ -49,6 +49,22 @@ namespace Lorleno.Installer.Backend.Steps
 				                                });
 		}
 
+		/// <summary>
+		/// A new environment, one without an id, is created on the service under the same mapping,
+		/// and keeps the Id that the service returns. Runs after GetEnvironments.
+		/// </summary>
+		public void CreateEnvironment()
+		{
+			if (Environment?.GroupId != Guid.Empty)
+			{
+				return;
+			}
+
+			var url = new Uri(new Uri(_installationData.ServerAddress), "api/environments");
+			var model = new EnvironmentModel { Name = Environment.DomainName, DisplayName = Environment.Name, TimeZoneId = Environment.TimeZoneId };
+			Environment.GroupId = _client.Post(url, model, JsonHelper.Deserialize<EnvironmentModel>).Id;
+		}
+
 		public class EnvironmentModel
 		{
 			public string DisplayName { get; set; }

@@ -126,6 +126,17 @@ namespace Lorleno.Installer.Controls.StepControls
             // This is stored whatever base.OnDeactivate returns.
             step.Environment = environment;
 
+            try
+            {
+                // A new environment gets its id from the service before the systems step reads it.
+                step.CreateEnvironment();
+            }
+            catch (System.Exception ex)
+            {
+                SetValidationError("EnvironmentName", ex.Message);
+                return false;
+            }
+
             return base.OnDeactivate();
         }
 
