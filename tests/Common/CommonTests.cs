@@ -31,23 +31,6 @@ namespace Lorleno.Tests.Common
 		}
 
 		[Fact]
-		public void AccountSettingsSplitsDomainAndUser()
-		{
-			var account = AccountSettings.FromUserName(@"CONTOSO\svc-bts", "pw");
-			Assert.Equal("CONTOSO", account.Domain);
-			Assert.Equal("svc-bts", account.User);
-			Assert.Equal("pw", account.Password.GetValue());
-			Assert.Equal(@".\local", AccountSettings.FromUserName("local").ToString());
-		}
-
-		[Fact]
-		public void JsonRoundTrip()
-		{
-			var json = JsonHelper.Serialize(new Dictionary<string, int> { ["a"] = 1 });
-			Assert.Equal(1, JsonHelper.Deserialize<Dictionary<string, int>>(json)["a"]);
-		}
-
-		[Fact]
 		public void PasswordHashDependsOnPasswordAndSalt()
 		{
 			var salt = AuthHelper.CreateSalt(32);

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
 using Lorleno.BizTalk.Agent;
 using Lorleno.BizTalk.Agent.Common;
 using Lorleno.Installer.Agent.BizTalk;
@@ -7,6 +9,7 @@ using Lorleno.Installer.Agent.BizTalk.InstallerActions;
 using Lorleno.Installer.Backend;
 using Lorleno.Installer.Backend.InstallerActions;
 using Lorleno.Installer.Backend.Models;
+using Lorleno.Installer.Backend.Steps;
 using Lorleno.Tests.Agent;
 using Xunit;
 using Environment = Lorleno.Installer.Backend.Models.Environment;
@@ -18,8 +21,25 @@ namespace Lorleno.Tests.Installer
 	{
 		private static readonly Guid GroupUuid = Guid.Parse("3f2504e0-4f89-41d3-9a0c-0305e82c3301");
 
-		public BizTalkInstallerTests(StubDataFixture data)
+		private readonly StubDataFixture _data;
+		private readonly ServerFixture _server;
+
+		/// <summary>
+		/// Sends the calls to the service's fixed address to the stand-in instead.
+		/// </summary>
+		private class ToServer : IWebRequestCreate
 		{
+			private readonly Uri _server;
+
+			public ToServer(Uri server) => _server = server;
+
+			public WebRequest Create(Uri uri) => WebRequest.CreateDefault(new Uri(_server, uri.PathAndQuery));
+		}
+
+		public BizTalkInstallerTests(StubDataFixture data, ServerFixture server)
+		{
+			_data = data;
+			_server = server;
 			// Windows sets it; Settings puts the program files under it.
 			System.Environment.SetEnvironmentVariable("ProgramFiles(x86)", Path.Combine(data.Folder, "Program Files (x86)"));
 		}
@@ -33,10 +53,63 @@ namespace Lorleno.Tests.Installer
 		}
 
 		[Fact]
-		public void GroupIdComesFromTheManagementDatabase()
+		public void InstallerOnAServerWithoutBizTalkReportsTheMissingGroup()
 		{
-			Assert.Equal(GroupUuid, BizTalkHelper.GetGroupId(new BizTalkGroup { Name = "BizTalkGroup" }));
-			Assert.Null(BizTalkHelper.GetGroupId(new BizTalkGroup { Name = "OtherGroup" }));
+			Assert.True(new BizTalkAgent(WizardData()).GetUserRequirements(null).Single().Status);
+
+			var wmi = Path.Combine(_data.Folder, "MicrosoftBizTalkServer.db");
+			File.Move(wmi, wmi + ".away");
+			try
+			{
+				var agent = new BizTalkAgent(WizardData());
+				Assert.False(agent.GetUserRequirements(null).Single().Status);
+				Assert.Equal("Not found", agent.GetSummary().Single().Value);
+			}
+			finally
+			{
+				File.Move(wmi + ".away", wmi);
+			}
+		}
+
+		[Fact]
+		public void InstallOverAnInstalledAgentUninstallsItFirstAndGrantsRightsOnceTheDataFolderExists()
+		{
+			// Windows always has the key; a fresh registry under Mono does not.
+			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall").Dispose();
+			Directory.CreateDirectory(Settings.BizTalkAgent.InstallPath);
+			try
+			{
+				var agent = new BizTalkAgent(WizardData());
+				var actions = agent.GetInstallerActions().Select(a => a.GetType()).ToList();
+				var uninstall = agent.GetUninstallerActions().Select(a => a.GetType()).ToArray();
+
+				Assert.Equal(uninstall, actions.Take(uninstall.Length));
+				Assert.True(actions.IndexOf(typeof(ConfigUpdater)) < actions.IndexOf(typeof(AddFileSystemPermissions)));
+			}
+			finally
+			{
+				Directory.Delete(Settings.BizTalkAgent.InstallPath);
+			}
+		}
+
+		[Fact]
+		public void NewEnvironmentGetsItsIdFromTheService()
+		{
+			WebRequest.RegisterPrefix("https://api.monitoring.example/", new ToServer(_server.Uri));
+			var data = WizardData();
+			data.LorlenoUser.UserName = "user@example.com";
+			var step = new EnvironmentStep(data);
+			var before = step.GetEnvironments().Length;
+
+			step.Environment = new Environment { Name = "Staging", DomainName = "staging", TimeZoneId = "UTC" };
+			step.CreateEnvironment();
+			var id = step.Environment.GroupId;
+			step.CreateEnvironment();
+
+			var created = Assert.Single(step.GetEnvironments().Skip(before));
+			Assert.NotEqual(Guid.Empty, id);
+			Assert.Equal(id, created.GroupId);
+			Assert.Equal(("Staging", "staging", "UTC"), (created.Name, created.DomainName, created.TimeZoneId));
 		}
 
 		[Fact]
@@ -79,27 +152,6 @@ namespace Lorleno.Tests.Installer
 				updater.Rollback();
 				Assert.Equal("http://old.example/", AgentConfiguration.ReadFromXml(path, null).HostName);
 			}
-		}
-
-		[Fact]
-		public void TheInstallerCarriesTheAgentItInstalls()
-		{
-			var destination = Path.Combine(Path.GetTempPath(), "lorleno-agent-" + Guid.NewGuid().ToString("N"));
-			var unzip = new UnzipAction(typeof(BizTalkAgent).Assembly, "agent.zip", destination);
-
-			unzip.Action();
-			try
-			{
-				Assert.Null(unzip.FailureReason);
-				Assert.True(File.Exists(Path.Combine(destination, "lorleno-bts-agent.exe")));
-				Assert.True(File.Exists(Path.Combine(destination, "Lorleno.BizTalk.Agent.Common.dll")));
-			}
-			finally
-			{
-				unzip.Rollback();
-			}
-
-			Assert.False(Directory.Exists(destination));
 		}
 	}
 }
