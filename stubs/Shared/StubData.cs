@@ -12,11 +12,16 @@ internal static class StubData
         Environment.GetEnvironmentVariable("LORLENO_STUB_DATA") ?? Path.Combine(Path.GetTempPath(), "lorleno-stub-data");
 
     /// <summary>
-    /// Opens the SQLite file that stubs/data/make-databases.sh made from name.sql.
+    /// The SQLite file that stubs/data/make-databases.sh makes from name.sql.
+    /// </summary>
+    public static string PathOf(string name) => Path.Combine(Folder, name + ".db");
+
+    /// <summary>
+    /// Opens the SQLite file PathOf(name).
     /// </summary>
     public static SqliteConnection Open(string name)
     {
-        var path = Path.Combine(Folder, name + ".db");
+        var path = PathOf(name);
         if (!File.Exists(path))
         {
             throw new InvalidOperationException($"The stand-in database {path} is missing: run stubs/data/make-databases.sh.");

@@ -23,14 +23,15 @@ namespace System.Management
         public ManagementObjectCollection Get()
         {
             // WMI refuses a namespace that is not there, as root\MicrosoftBizTalkServer without BizTalk.
-            if (!IO.File.Exists(IO.Path.Combine(StubData.Folder, DatabaseName(_scope) + ".db")))
+            var database = DatabaseName(_scope);
+            if (!IO.File.Exists(StubData.PathOf(database)))
             {
                 throw new ManagementException("Invalid namespace");
             }
 
             var className = ClassRegex.Match(_query).Groups[1].Value;
             var sql = "SELECT rowid AS __rowid, " + ToSql(_query).Substring("SELECT ".Length);
-            using (var connection = StubData.Open(DatabaseName(_scope)))
+            using (var connection = StubData.Open(database))
             using (var command = connection.CreateCommand())
             {
                 command.CommandText = sql;
