@@ -23,11 +23,12 @@ namespace Lorleno.BizTalk.Agent
             // server are returned.
             var query = string.Format("SELECT UniqueID, HostName, ServiceState FROM MSBTS_HostInstance WHERE RunningServer='{0}'", Environment.MachineName);
 
-            var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", query);
+            using var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", query);
+            using var hostInstances = searcher.Get();
 
             // A null property throws on ToString and a malformed one throws on Parse, so one bad
             // row fails the whole call. HostType is not selected here and stays 0.
-            return searcher.Get().Cast<ManagementObject>().SelectArray(hi =>
+            return hostInstances.Cast<ManagementObject>().SelectArray(hi =>
                    new HostInstance
                    {
                        Id = Guid.Parse(hi["UniqueID"].ToString()),

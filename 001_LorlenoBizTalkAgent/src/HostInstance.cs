@@ -24,9 +24,10 @@ namespace Lorleno.BizTalk.Agent
         {
             var query = string.Format("SELECT UniqueID, HostName, ServiceState, HostType FROM MSBTS_HostInstance WHERE RunningServer='{0}'", Environment.MachineName);
 
-            var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", query);
+            using var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", query);
+            using var hostInstances = searcher.Get();
 
-            return searcher.Get().Cast<ManagementObject>().SelectArray(hi =>
+            return hostInstances.Cast<ManagementObject>().SelectArray(hi =>
                 new HostInstance
                 {
                     Id = Guid.Parse(hi["UniqueID"].ToString()),

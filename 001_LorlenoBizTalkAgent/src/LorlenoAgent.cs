@@ -51,8 +51,11 @@ namespace Lorleno.BizTalk.Agent
 						var agent = new LorlenoAgentInstance(agentConfiguration, _log);
 						agent.Start();
 						// Instances are added only after Start succeeds, so OnStop disposes only
-						// started ones.
-						_agents.Add(agent);
+						// started ones. OnStop can run meanwhile, so the list is locked.
+						lock (_agents)
+						{
+							_agents.Add(agent);
+						}
 					}
 					catch (Exception ex)
 					{
@@ -78,20 +81,23 @@ namespace Lorleno.BizTalk.Agent
 		{
 			// Dispose runs each instance's Stop. A failure is logged and the remaining instances
 			// are still disposed.
-			foreach (IDisposable agent in _agents)
+			lock (_agents)
 			{
-				try
+				foreach (IDisposable agent in _agents)
 				{
-					agent.Dispose();
+					try
+					{
+						agent.Dispose();
+					}
+					catch (Exception ex)
+					{
+					    _log.WriteError(
+							string.Format(
+								"An error occured while trying to stop an agent instance:{0}{1}",
+								Environment.NewLine,
+								ex));
+					}
 				}
-				catch (Exception ex)
-				{
-				    _log.WriteError(
-						string.Format(
-							"An error occured while trying to stop an agent instance:{0}{1}",
-							Environment.NewLine,
-							ex));
-                }
 			}
 		}
 	}

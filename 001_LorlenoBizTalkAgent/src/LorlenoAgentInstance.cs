@@ -50,7 +50,7 @@ namespace Lorleno.BizTalk.Agent
             // 500 ms is used for this monitor's iterations and for the synchronizer's query and
             // update intervals.
             _topologyMonitor = new TopologyMonitor(api, 500,
-                btsConnectionStrings.MgmtConnectionString);
+                btsConnectionStrings.MgmtConnectionString, _logger.GetActivityLogger(AgentActivity.BizTalk));
             // 60 * 1000 * 5 = 300000 ms, five minutes.
             _isolatedHostWatcher = new IsolatedHostWatcher(60 * 1000 * 5,
                _logger.GetActivityLogger(AgentActivity.BizTalk));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Lorleno.BizTalk.Agent.Common.Containers;
+using Lorleno.Common.Logging;
 using Lorleno.Sdk;
 
 namespace Lorleno.BizTalk.Agent
@@ -19,25 +20,29 @@ namespace Lorleno.BizTalk.Agent
         private readonly BizTalkEnvironmentApi _api;
         private readonly TopologySynchronizer _topologySynchronizer;
 
-        public TopologyMonitor(BizTalkEnvironmentApi api, int iterationTime, string mgmtConnectionString)
+        public TopologyMonitor(BizTalkEnvironmentApi api, int iterationTime, string mgmtConnectionString, ILogger log)
             : base(iterationTime)
         {
             _api = api;
             // The same interval is used for querying and for updating.
-            _topologySynchronizer = new TopologySynchronizer(api, iterationTime, iterationTime, mgmtConnectionString);
+            _topologySynchronizer = new TopologySynchronizer(api, iterationTime, iterationTime, mgmtConnectionString, log);
             _topologySynchronizer.TopologyUpdated += OnTopologyUpdated;
             // Synchronization starts here, before the monitor's Start.
             _topologySynchronizer.Start();
         }
 
         /// <summary>
-        /// Drains every update that arrived since the last collect.
+        /// Drains every update that arrived since the last collect. The synchronizer adds from its
+        /// own thread, so both sides use the same lock.
         /// </summary>
         public override TopologyItem[] Collect()
         {
-            var items = _items.ToArray();
-            _items.RemoveRange(0, items.Length);
-            return items;
+            lock (_items)
+            {
+                var items = _items.ToArray();
+                _items.RemoveRange(0, items.Length);
+                return items;
+            }
         }
 
         public void Dispose()
@@ -55,7 +60,10 @@ namespace Lorleno.BizTalk.Agent
         /// </summary>
         private void OnTopologyUpdated(TopologySynchronizer sender, BtsNode[] nodes, Link[] links)
         {
-            _items.Add(new TopologyItem { Nodes = nodes, Links = links });
+            lock (_items)
+            {
+                _items.Add(new TopologyItem { Nodes = nodes, Links = links });
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using Lorleno.BizTalk.Agent.Common.Containers;
 using Lorleno.BizTalk.Agent.Common.Topology;
 using Lorleno.Sdk;
 using InoSoft.Tools;
+using Lorleno.Common.Logging;
 
 namespace Lorleno.BizTalk.Agent
 {
@@ -10,11 +11,13 @@ namespace Lorleno.BizTalk.Agent
     {
         private readonly BizTalkEnvironmentApi _api;
         private readonly TopologyProvider _provider;
+        private readonly ILogger _log;
 
-        internal TopologySynchronizer(BizTalkEnvironmentApi api, int queryInterval, int updateInterval, string mgmtConnectionString)
+        internal TopologySynchronizer(BizTalkEnvironmentApi api, int queryInterval, int updateInterval, string mgmtConnectionString, ILogger log)
             : base(updateInterval)
         {
             _api = api;
+            _log = log;
             _provider = new TopologyProvider(mgmtConnectionString, queryInterval);
         }
 
@@ -22,7 +25,7 @@ namespace Lorleno.BizTalk.Agent
 
         /// <summary>
         /// Local timestamps go to the server, which returns the nodes that changed; only those are
-        /// read in full. Any failure skips the iteration without raising the event.
+        /// read in full. Any failure is logged and skips the iteration without raising the event.
         /// </summary>
         protected override void RunIteration()
         {
@@ -35,8 +38,9 @@ namespace Lorleno.BizTalk.Agent
                 // Raised after every successful iteration, whether or not anything changed.
                 OnTopologyUpdated(btsNodes, links);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _log.LogException("An exception occurred while synchronizing the topology: {0}", ex);
             }
         }
 

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private static readonly Regex ClassRegex = new Regex(@"\bFROM\s+(\w+)", RegexOptions.IgnoreCase);
 
@@ -52,6 +52,10 @@ namespace System.Management
                     return new ManagementObjectCollection(objects);
                 }
             }
+        }
+
+        public void Dispose()
+        {
         }
 
         internal static string DatabaseName(string scope)

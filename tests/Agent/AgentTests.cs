@@ -196,7 +196,7 @@ namespace Lorleno.Tests.Agent
 		[Fact]
 		public void TopologyMonitorSendsEverythingThenOnlyWhatChanged()
 		{
-			var monitor = new TopologyMonitor(Api(), 1, _data.MgmtConnectionString);
+			var monitor = new TopologyMonitor(Api(), 1, _data.MgmtConnectionString, new RecordingLog());
 			try
 			{
 				var first = WaitFor(monitor.Collect, items => items.Length > 0).First();

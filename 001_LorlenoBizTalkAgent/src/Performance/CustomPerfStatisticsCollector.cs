@@ -25,11 +25,16 @@ namespace Lorleno.BizTalk.Agent.Performance
         }
 
         /// <summary>
-        /// Replaces all counters with new ones, so counters for rates start over from their first
-        /// sample.
+        /// Closes and replaces all counters with new ones, so counters for rates start over from
+        /// their first sample.
         /// </summary>
         public void Initialize(PerfSetting[] settings)
         {
+            foreach (var counter in _counters)
+            {
+                counter.Item2.Close();
+            }
+
             _counters = settings.SelectArray(s => new Tuple<PerfSetting, ResilientPerformanceCounter>(s, new ResilientPerformanceCounter(s.Category, s.Counter, s.Instance)));
         }
 
