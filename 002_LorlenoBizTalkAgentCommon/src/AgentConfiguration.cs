@@ -110,7 +110,10 @@ namespace Lorleno.BizTalk.Agent.Common
 
                         File.Copy(configPath, backupPath);
 
-                        configuration.Save();
+                        if (!configuration.Save())
+                        {
+                            throw new IOException("The configuration file could not be written.");
+                        }
                     }
                 }
             }
@@ -193,7 +196,7 @@ namespace Lorleno.BizTalk.Agent.Common
 
         /// <summary>
         /// The configuration is returned whether or not it could be written, so the agent can still
-        /// run on defaults.
+        /// run on defaults. An existing localhost.conf that could not be read is left as it is.
         /// </summary>
         private static AgentConfiguration CreateDefaultConfiguration(EventLog log)
         {
@@ -201,7 +204,10 @@ namespace Lorleno.BizTalk.Agent.Common
 
             try
             {
-                configuration.Save();
+                if (!File.Exists(configuration.ConfigPath) && !configuration.Save())
+                {
+                    throw new IOException("The configuration file could not be written.");
+                }
             }
             catch (Exception e)
             {

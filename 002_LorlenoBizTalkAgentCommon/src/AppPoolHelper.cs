@@ -133,10 +133,11 @@ namespace Lorleno.BizTalk.Agent.Common
             existingUsers = new HashSet<string>();
 
             var errors = new List<Exception>();
-            var environmentClass = new ManagementClass("Win32_Environment");
+            using var environmentClass = new ManagementClass("Win32_Environment");
+            using var instances = environmentClass.GetInstances();
             // Win32_Environment lists variables of every owner; grouping by UserName gives one
             // group per owner.
-            var userGroups = from mo in environmentClass.GetInstances().Cast<ManagementObject>() group mo by mo["UserName"].ToString();
+            var userGroups = from mo in instances.Cast<ManagementObject>() group mo by mo["UserName"].ToString();
 
             foreach (var userVariables in userGroups)
             {

@@ -19,8 +19,8 @@ namespace Lorleno.BizTalk.Agent.Common
         {
             const string query = @"SELECT * FROM MSBTS_GroupSetting";
 
-            var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", query);
-            var settings = searcher.Get();
+            using var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer", query);
+            using var settings = searcher.Get();
             // SingleOrDefault throws if more than one group setting has this name.
             var setting = settings.Cast<ManagementObject>().SingleOrDefault(mo => mo["Name"].ToString() == groupName);
 

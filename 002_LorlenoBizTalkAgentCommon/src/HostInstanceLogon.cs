@@ -15,9 +15,10 @@ namespace Lorleno.BizTalk.Agent.Common
             var escapedServerName = serverName?.Replace(@"\", @"\\").Replace("'", @"\'");
 
             // Only host instances whose RunningServer equals the given name are returned.
-            return new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer",
-                    $@"SELECT HostName, Logon FROM MSBTS_HostInstance WHERE HostType=2 AND RunningServer='{escapedServerName}'")
-                        .Get().Cast<ManagementObject>()
+            using var searcher = new ManagementObjectSearcher(@"root\MicrosoftBizTalkServer",
+                    $@"SELECT HostName, Logon FROM MSBTS_HostInstance WHERE HostType=2 AND RunningServer='{escapedServerName}'");
+            using var hostInstances = searcher.Get();
+            return hostInstances.Cast<ManagementObject>()
                         .Select(mo => new HostInstanceLogon
                                           {
                                               Name = mo["HostName"].ToString(),

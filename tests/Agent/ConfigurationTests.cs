@@ -35,6 +35,21 @@ namespace Lorleno.Tests.Agent
 		}
 
 		[Fact]
+		public void LoadRunsOnDefaultsAndKeepsALocalhostConfThatDoesNotParse()
+		{
+			using (new ConfigFolder())
+			{
+				Directory.CreateDirectory(AgentConfiguration.ConfigDirPath);
+				var path = Path.Combine(AgentConfiguration.ConfigDirPath, "localhost.conf");
+				const string broken = "<AgentConfiguration><HostName>http://127.0.0.1:5000/</HostName>";
+				File.WriteAllText(path, broken);
+
+				Assert.Equal("localhost", Assert.Single(AgentConfiguration.Load(null)).HostName);
+				Assert.Equal(broken, File.ReadAllText(path));
+			}
+		}
+
+		[Fact]
 		public void SaveAndReadKeepTheSecrets()
 		{
 			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "agent.conf");
