@@ -50,7 +50,7 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
                 {
                     foreach (string serviceName in servicesKey.GetSubKeyNames().Where(s => s.StartsWith("BTSSvc$")))
                     {
-                        ServiceController service = ServiceHelper.GetService(serviceName);
+                        using ServiceController service = ServiceHelper.GetService(serviceName);
                         // Instances that are not running are skipped, so the restart never starts
                         // a stopped host.
                         if (service == null || service.Status != ServiceControllerStatus.Running)

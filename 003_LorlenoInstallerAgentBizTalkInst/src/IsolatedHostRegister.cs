@@ -50,10 +50,11 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
             var variables = new HashSet<string>(ServiceInjectorHelper.GetEnvironmentVariables()
                 .Select(v => v.Split('=')[0]));
             var errors = new List<Exception>();
-            var environmentClass = new ManagementClass("Win32_Environment");
+            using var environmentClass = new ManagementClass("Win32_Environment");
+            using var instances = environmentClass.GetInstances();
             // Matches on name only, so a matching variable is deleted for every user and for the
-            // system.
-            foreach (var variable in environmentClass.GetInstances().Cast<ManagementObject>()
+            // system. A failed delete does not stop the others; the failures are thrown at the end.
+            foreach (var variable in instances.Cast<ManagementObject>()
                 .Where(mo => variables.Contains(mo["Name"].ToString())))
             {
                 try
@@ -64,6 +65,11 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
                 {
                     errors.Add(e);
                 }
+            }
+
+            if (errors.Count > 0)
+            {
+                throw new AggregateException(errors);
             }
         }
     }
