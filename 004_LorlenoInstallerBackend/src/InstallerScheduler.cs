@@ -72,27 +72,23 @@ namespace Lorleno.Installer.Backend
 					// Held for each action so that Rollback waits until the current action
 					// returns.
 					_actionInProgress.WaitOne();
-					// The handler is added on every run. A rejected prompt calls Rollback on this
-					// thread, which already owns _actionInProgress, so Rollback's WaitOne
-					// re-enters instead of blocking.
-					Actions[i].ShowMessage += (_, e) =>
-					                          {
-						                          if (!e.Callback(_messageHost.ShowMessage(e.Text, e.Caption)))
-						                          {
-							                          Rollback();
-						                          }
-					                          };
+					// The handler stays subscribed once, so a rerun asks once and a rollback can
+					// still ask. A rejected prompt calls Rollback on this thread, which already owns
+					// _actionInProgress, so Rollback's WaitOne re-enters instead of blocking.
+					Actions[i].ShowMessage -= OnActionShowMessage;
+					Actions[i].ShowMessage += OnActionShowMessage;
 
 					Actions[i].Status = InstallerStatus.InProgress;
 					OnActionProgress(Actions[i], i);
 					Actions[i].Action();
-					Actions[i].Status = InstallerStatus.Completed;
 					// A rollback started during this action, still under way or already done on
-					// this thread, ends the run without raising ActionComplete.
+					// this thread, ends the run without raising ActionComplete and leaves the
+					// action as the rollback left it.
 					if (_state != InstallerState.InProgress)
 					{
 						return;
 					}
+					Actions[i].Status = InstallerStatus.Completed;
 				}
 				catch (Exception e)
 				{
@@ -100,7 +96,7 @@ namespace Lorleno.Installer.Backend
 					// rollback has begun.
 					Actions[i].Status = InstallerStatus.Failed;
 					Actions[i].FailureReason = e;
-					if (_state == InstallerState.InRollback)
+					if (_state != InstallerState.InProgress)
 					{
 						return;
 					}
@@ -145,13 +141,21 @@ namespace Lorleno.Installer.Backend
 					}
 					if (Actions[i].Status == InstallerStatus.Completed || Actions[i].Status == InstallerStatus.InProgress)
 					{
-						Actions[i].Rollback();
-						Actions[i].Status = InstallerStatus.NotStarted;
+						try
+						{
+							Actions[i].Rollback();
+							Actions[i].Status = InstallerStatus.NotStarted;
+						}
+						catch (Exception e)
+						{
+							// A failed undo is kept as the action's failure, and the rest are still
+							// undone.
+							Actions[i].Status = InstallerStatus.Failed;
+							Actions[i].FailureReason = e;
+						}
 					}
 					OnActionProgress(Actions[i], i);
 				}
-				// Reached only if no step threw. Otherwise the catch skips it, State stays
-				// InRollback, and later Action calls are refused.
 				State = InstallerState.None;
 			}
 			catch
@@ -161,8 +165,16 @@ namespace Lorleno.Installer.Backend
 			{
 				_actionInProgress.ReleaseMutex();
 			}
-			// Raised even when a rollback step threw.
+			// Raised after every rollback. An action whose undo threw keeps its FailureReason.
 			RollbackComplete.Raise(this);
+		}
+
+		private void OnActionShowMessage(object sender, ShowMessageEventArgs e)
+		{
+			if (!e.Callback(_messageHost.ShowMessage(e.Text, e.Caption)))
+			{
+				Rollback();
+			}
 		}
 
 		protected void OnActionProgress(IInstallerAction action, int actionNumber)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lorleno.Installer.Backend;
+using Lorleno.Installer.Backend.Enums;
 using Lorleno.Installer.Backend.Models;
 using Lorleno.Installer.Backend.Steps;
 
@@ -47,11 +48,50 @@ namespace Lorleno.Tests.Installer
 		}
 	}
 
+	/// <summary>
+	/// An action that keeps the status the scheduler gives it; it can ask a question, and its undo
+	/// can throw.
+	/// </summary>
+	class PlainAction : IInstallerAction
+	{
+		public event EventHandler<ShowMessageEventArgs> ShowMessage;
+
+		public string Name => "plain";
+		public InstallerStatus Status { get; set; }
+		public Exception FailureReason { get; set; }
+		public bool Ask { get; set; }
+		public bool FailUndo { get; set; }
+		public int Undone { get; private set; }
+
+		public void Action()
+		{
+			if (Ask)
+			{
+				ShowMessage?.Invoke(this, new ShowMessageEventArgs("Go on?", Name, answer => answer));
+			}
+		}
+
+		public void Rollback()
+		{
+			Undone++;
+			if (FailUndo)
+			{
+				throw new InvalidOperationException("undo failed");
+			}
+		}
+	}
+
 	class MessageHost : IMessageHost
 	{
 		public bool Answer { get; set; } = true;
 
-		public bool ShowMessage(string text, string caption) => Answer;
+		public int Asked { get; private set; }
+
+		public bool ShowMessage(string text, string caption)
+		{
+			Asked++;
+			return Answer;
+		}
 	}
 
 	/// <summary>

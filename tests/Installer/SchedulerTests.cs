@@ -74,6 +74,32 @@ namespace Lorleno.Tests.Installer
 		}
 
 		[Fact]
+		public void RolledBackActionRerunsAskingOnceAndAFailedUndoStopsNoOther()
+		{
+			var host = new MessageHost { Answer = false };
+			var asking = new PlainAction { Ask = true };
+			var scheduler = new InstallerScheduler(host, new IInstallerAction[] { new PlainAction(), asking });
+			scheduler.Action();
+			Assert.Equal(1, asking.Undone);
+			Assert.Equal(InstallerStatus.NotStarted, asking.Status);
+
+			// A second run asks once more, not once per earlier run.
+			scheduler.Action();
+			Assert.Equal(2, host.Asked);
+			Assert.Null(asking.FailureReason);
+
+			var first = new PlainAction();
+			var failing = new PlainAction { FailUndo = true };
+			scheduler = new InstallerScheduler(new MessageHost(), new IInstallerAction[] { first, failing, new PlainAction() });
+			scheduler.Action();
+			scheduler.Rollback();
+
+			Assert.Equal(1, first.Undone);
+			Assert.IsType<InvalidOperationException>(failing.FailureReason);
+			Assert.Equal(InstallerScheduler.InstallerState.None, scheduler.State);
+		}
+
+		[Fact]
 		public void InstallStepReportsSuccessAndFailure()
 		{
 			var ok = new InstallStep(new IAgent[] { new TestAgent("BizTalk", new RecordingAction(new List<string>(), "a")) });

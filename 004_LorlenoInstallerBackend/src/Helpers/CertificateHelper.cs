@@ -74,13 +74,14 @@ namespace Lorleno.Installer.Backend.Helpers
         public static void InstallPfxCertificate(string cerPath, string pfxPassword, string userName,
             string userPassword)
         {
-            // This X509Certificate2 constructor takes the password as a SecureString.
+            // This X509Certificate2 constructor takes the password as a SecureString. PersistKeySet
+            // keeps the private key with the certificate added to the store.
             var secureStr = new System.Security.SecureString();
             foreach (var c in pfxPassword)
                 secureStr.AppendChar(c);
             using (ImpersonationContext.RunAs(AccountSettings.FromUserName(userName, userPassword)))
             {
-                InstallCertificate(new X509Certificate2(Path.Combine(cerPath, "Lorleno.pfx"), secureStr), userName);
+                InstallCertificate(new X509Certificate2(Path.Combine(cerPath, "Lorleno.pfx"), secureStr, X509KeyStorageFlags.PersistKeySet), userName);
             }
         }
 

@@ -68,7 +68,8 @@ namespace Lorleno.Installer.Backend.Helpers
         /// </summary>
         public static bool CheckIfInstalled(Settings settings)
         {
-            return RegistryHelper.GetUninstallKey().GetSubKeyNames().Contains(settings.ProductName) ||
+            using var uninstallKey = RegistryHelper.GetUninstallKey();
+            return uninstallKey.GetSubKeyNames().Contains(settings.ProductName) ||
                    Directory.Exists(settings.InstallPath) ||
                    Directory.Exists(settings.ProgramDataPath) ||
                    ServiceHelper.GetService(settings.ServiceName) != null;
@@ -169,7 +170,7 @@ namespace Lorleno.Installer.Backend.Helpers
                 return false;
             }
 
-            var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+            using var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
             {
                 Arguments = args,
                 CreateNoWindow = true,

@@ -31,14 +31,14 @@ namespace Lorleno.Installer.Backend.Helpers
         {
             try
             {
-                var uninstallKey = GetUninstallKey();
+                using var uninstallKey = GetUninstallKey();
                 // An existing entry is never overwritten; the old one must be removed first.
                 if(uninstallKey.GetSubKeyNames().Contains(displayName))
                 {
                     throw new Exception("Application is already installed, delete the old version before installing the new one.");
                 }
 
-                var productKey = uninstallKey.CreateSubKey(displayName);
+                using var productKey = uninstallKey.CreateSubKey(displayName);
 
                 productKey.SetValue("DisplayName", displayName);
                 productKey.SetValue("DisplayVersion", version.ToString(3));

@@ -43,20 +43,21 @@ namespace Lorleno.Installer.Backend.InstallerActions
             {
                 return;
             }
-            // The backup path reuses the name of a fresh temp file without its extension, so it
-            // does not clash with existing temp folders.
-            _tmpPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetTempFileName()));
+            // The backup path is a random name in the temp folder, so it does not clash with
+            // existing temp folders.
+            _tmpPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetRandomFileName()));
             try
             {
-                // If the move fails, the folder is still deleted, with no backup.
+                // If the move fails, the folder is still deleted, with no backup, and rollback
+                // has nothing to put back.
                 FileSystemHelper.MoveDirectory(_folderPath, _tmpPath);
+                _actionComplete = true;
             }
             catch
             {
                 //Unable to rollback previous directory, just remove old one.
             }
             FileSystemHelper.DeleteDirectory(_folderPath);
-            _actionComplete = true;
         }
 
         protected internal override void RollbackI()

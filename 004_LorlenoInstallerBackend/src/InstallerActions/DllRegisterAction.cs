@@ -52,7 +52,7 @@ namespace Lorleno.Installer.Backend.InstallerActions
         /// </summary>
         private static void RunRegsvr32(bool install, string path, bool is64BitDll)
         {
-            var process = Process.Start(new ProcessStartInfo(Path.Combine(Environment.GetFolderPath(is64BitDll ? Environment.SpecialFolder.SystemX86 : Environment.SpecialFolder.System), "Regsvr32.exe"))
+            using var process = Process.Start(new ProcessStartInfo(Path.Combine(Environment.GetFolderPath(is64BitDll ? Environment.SpecialFolder.System : Environment.SpecialFolder.SystemX86), "Regsvr32.exe"))
             {
                 Arguments = string.Format("/s {0} \"{1}\"", install ? "/i" : "/u", path),
                 CreateNoWindow = true,
@@ -69,6 +69,10 @@ namespace Lorleno.Installer.Backend.InstallerActions
 
             // Blocks until Regsvr32 exits, so the next action runs after the registration.
             process.WaitForExit();
+            if (process.ExitCode != 0)
+            {
+                throw new Exception($"Regsvr32 exited with code {process.ExitCode}.");
+            }
         }
 
         #endregion
