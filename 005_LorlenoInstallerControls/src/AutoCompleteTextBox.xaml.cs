@@ -48,6 +48,8 @@ namespace Lorleno.Installer.Controls
 
         private readonly AutoCompleteSource _itemSource = new AutoCompleteSource();
 
+        private Window _parentWindow;
+
         public AutoCompleteTextBox()
         {
             this.InitializeComponent();
@@ -173,8 +175,8 @@ namespace Lorleno.Installer.Controls
                     }
                     catch (Exception ex)
                     {
-                        // This raise happens on the pool thread.
-                        this.RefreshError.Raise(this, new ErrorEventAgrs(ex.Message));
+                        // RefreshError is a dependency property, so it is read on the UI thread.
+                        this.Dispatcher.Invoke(() => this.RefreshError.Raise(this, new ErrorEventAgrs(ex.Message)));
                     }
 
                     this.Dispatcher.Invoke(() => _refreshButton.IsEnabled = true);
@@ -208,24 +210,34 @@ namespace Lorleno.Installer.Controls
             set { SetValue(TextProperty, value); }
         }
 
+        /// <summary>
+        /// The handler moves from the previous window to the current one, so it is added once.
+        /// </summary>
         protected override void OnVisualParentChanged(DependencyObject oldParent)
         {
             base.OnVisualParentChanged(oldParent);
 
-            var parentWindow = Window.GetWindow(this);
+            if (_parentWindow != null)
+            {
+                _parentWindow.LocationChanged -= OnParentWindowLocationChanged;
+            }
+
+            var parentWindow = _parentWindow = Window.GetWindow(this);
 
             if (parentWindow == null)
             {
                 return;
             }
 
-            parentWindow.LocationChanged += (s, ev) =>
-            {
-                // The popup does not follow window moves on its own. Changing the offset forces it
-                // to position itself again.
-                popup.HorizontalOffset++;
-                popup.HorizontalOffset--;
-            };
+            parentWindow.LocationChanged += OnParentWindowLocationChanged;
+        }
+
+        private void OnParentWindowLocationChanged(Object sender, EventArgs ev)
+        {
+            // The popup does not follow window moves on its own. Changing the offset forces it
+            // to position itself again.
+            popup.HorizontalOffset++;
+            popup.HorizontalOffset--;
         }
 
         private void OnItemClicked(Object sender, MouseButtonEventArgs e)
@@ -335,14 +347,17 @@ namespace Lorleno.Installer.Controls
                 case Key.Up:
                     e.Handled = true;
                     // Wraps around. With 3 items, Up from 0 gives 2 and Down from 2 gives 0. With
-                    // no selection (-1), Up gives 1 and Down gives 0.
-                    listBox.SelectedIndex = (listBox.SelectedIndex - 1 + listBox.Items.Count) % listBox.Items.Count;
+                    // no selection (-1), Up gives 1 and Down gives 0. An empty list has nothing to
+                    // select.
+                    if (listBox.Items.Count > 0)
+                        listBox.SelectedIndex = (listBox.SelectedIndex - 1 + listBox.Items.Count) % listBox.Items.Count;
 
                     break;
 
                 case Key.Down:
                     e.Handled = true;
-                    listBox.SelectedIndex = (listBox.SelectedIndex + 1) % listBox.Items.Count;
+                    if (listBox.Items.Count > 0)
+                        listBox.SelectedIndex = (listBox.SelectedIndex + 1) % listBox.Items.Count;
 
                     break;
 

@@ -66,16 +66,15 @@ namespace Lorleno.Installer.Controls
         {
             get
             {
-                // A binding is checked only if its control is enabled and exactly one of these
-                // holds: the binding is critical, or one of its critical rules currently fails.
-                // For example, a critical binding with a failing critical rule is skipped, and a
-                // non-critical one with a failing critical rule is checked. No registered bindings
-                // means valid.
+                // A binding is checked only if its control is enabled and the binding is critical
+                // or one of its critical rules currently fails. For example, a non-critical
+                // binding with a failing critical rule is checked, and one whose critical rules
+                // all pass is skipped. No registered bindings means valid.
                 return _bindings.All(
                     x =>
                     {
                         if (x.Value.Control.IsEnabled
-                            && (x.Value.IsCritical ^ x.Value.InvalidRules.Any(r => r.IsCritical)))
+                            && (x.Value.IsCritical || x.Value.InvalidRules.Any(r => r.IsCritical)))
                         {
                             return x.Value.BindingExpression.HasError == false;
                         }

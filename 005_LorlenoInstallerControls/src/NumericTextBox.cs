@@ -12,9 +12,11 @@ namespace Lorleno.Installer.Controls
     /// </summary>
     public class NumericTextBox : TextBox
     {
+        // A value set through a binding or SetValue bypasses the setter, so the change callback
+        // passes it through the setter to update Text.
         public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register("Value", typeof(long),
-                typeof(NumericTextBox), new PropertyMetadata(0L));
+                typeof(NumericTextBox), new PropertyMetadata(0L, (d, e) => ((NumericTextBox)d).Value = (long)e.NewValue));
 
         public long Value
         {
@@ -34,9 +36,10 @@ namespace Lorleno.Installer.Controls
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            // Every other key beeps and is swallowed, including Delete, the arrows and Tab.
+            // Every other key beeps and is swallowed, including Delete, the arrows, Tab and the
+            // digit row with Shift, which types symbols.
             if (e.Key == Key.Back ||
-                (e.Key >= Key.D0 && e.Key <= Key.D9) ||
+                (e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) ||
                 (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
                 return;
 

@@ -73,18 +73,18 @@ namespace Lorleno.Installer.Controls.Windows
             get { return _currentStep; }
             // value must not be null. The new step's OnActivate decides whether the switch
             // happens, and its parent control's OnActivate runs either way. On false, _currentStep
-            // keeps its old value.
+            // keeps its old value and its change handler.
             set
             {
                 var onDeactivateSuccess = true;
-
-                if (_currentStep != null)
-                    ((INotifyPropertyChanged)_currentStep.Parent).PropertyChanged -= OnStepControlPropertyChanged;
 
                 onDeactivateSuccess = onDeactivateSuccess && value.OnActivate();
                 value.Parent.OnActivate();
 
                 if (!onDeactivateSuccess) return;
+
+                if (_currentStep != null)
+                    ((INotifyPropertyChanged)_currentStep.Parent).PropertyChanged -= OnStepControlPropertyChanged;
 
                 _currentStep = value;
                 // Back, Next and Install move by _stepsListView.SelectedIndex, so this selection
@@ -212,7 +212,8 @@ namespace Lorleno.Installer.Controls.Windows
             lock (_closeSync)
             {
                 _inAction = false;
-                Dispatcher.Invoke(new Action(Close));
+                // BeginInvoke, as Close runs OnClosing on the UI thread, which takes this lock.
+                Dispatcher.BeginInvoke(new Action(Close));
             }
         }
 
@@ -230,7 +231,8 @@ namespace Lorleno.Installer.Controls.Windows
                 var actionStep = (Backend.Steps.IActionStep)CurrentStep;
                 var completeStep = (Backend.Steps.CompleteStep)actionStep.GetCompleteStep();
 
-                Dispatcher.Invoke(new Action(() =>
+                // BeginInvoke, as the UI thread may be waiting for this lock in OnClosing.
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
                     new StepControls.Common.CompleteStepControl(completeStep);
                     CurrentStep = completeStep;
@@ -249,7 +251,8 @@ namespace Lorleno.Installer.Controls.Windows
             {
                 var curStep = (Backend.Steps.IStep)s;
                 var canNext = curStep.OnDeactivate() && curStep.Parent.OnDeactivate();
-                if (curStep is Backend.Steps.SelectorStep)
+                // A selector whose deactivation fails stays, as any other step does.
+                if (canNext && curStep is Backend.Steps.SelectorStep)
                 {
                     var selectorStep = (StepControls.Common.SelectorControl)curStep.Parent;
                     Dispatcher.Invoke(new Action(() =>
@@ -281,6 +284,7 @@ namespace Lorleno.Installer.Controls.Windows
         {
             ContentControl = (Control)CurrentStep.Parent;
             IsBusy = CurrentStep.IsBusy;
+            InstallButton.Content = CurrentStep.InstallText;
             if (CurrentStep.IsActionStep)
             {
                 InstallButton.Content = ((Backend.Steps.IActionStep)CurrentStep).ActionName;
@@ -293,11 +297,10 @@ namespace Lorleno.Installer.Controls.Windows
                 CurrentStep.IsInstallStep || CurrentStep.IsFinalStep ? Visibility.Collapsed : Visibility.Visible;
             InstallButton.Visibility = CurrentStep.IsInstallStep ? Visibility.Visible : Visibility.Collapsed;
 
-            InstallButton.Content = CurrentStep.InstallText;
             InstallButton.IsEnabled = NextButton.IsEnabled = CurrentStep.CanNext && !_inAction && !_inRollback;
             BackButton.IsEnabled = CurrentStep.CanBack;
 
-            NextButton.IsEnabled = CurrentStep.Parent.IsValid;
+            NextButton.IsEnabled &= CurrentStep.Parent.IsValid;
 
             _stepsListView.Visibility = CurrentStep.Parent.ShowStepsList ? Visibility.Visible : Visibility.Collapsed;
         }
