@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Lorleno.Tests.Common
 {
+	[Collection("stub data")]
 	public class CommonTests
 	{
 		public class Holder
