@@ -7,7 +7,7 @@ namespace Lorleno.BizTalk.Agent
 {
     public class HostInstance
     {
-        public int HostType {   get; set; }
+        public int HostType { get; set; }
 
         public Guid Id { get; set; }
 
@@ -33,9 +33,7 @@ namespace Lorleno.BizTalk.Agent
                     Id = Guid.Parse(hi["UniqueID"].ToString()),
                     Name = hi["HostName"].ToString(),
                     HostType = int.Parse(hi["HostType"].ToString()),
-                    State = int.Parse(hi["ServiceState"].ToString()),
-
-
+                    State = int.Parse(hi["ServiceState"].ToString())
                 });
         }
     }

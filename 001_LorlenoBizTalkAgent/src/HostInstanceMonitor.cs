@@ -19,10 +19,10 @@ namespace Lorleno.BizTalk.Agent
         {
             try
             {
-                var hostInstance = HostInstance.GetForCurrentServer();
+                var hostInstances = HostInstance.GetForCurrentServer();
                 // Only HostType 1 maps to running or stopped, and only State 4 counts as running.
                 // Every other host type is reported as undefined.
-                var nodes = hostInstance.Select(hi => new
+                var nodes = hostInstances.Select(hi => new
                 {
                     NodeRef = new NodeRef
                     {
@@ -37,7 +37,7 @@ namespace Lorleno.BizTalk.Agent
                 // Select is lazy, so the remote Get for each instance runs at ToArray, inside the
                 // try. An unknown node gets a placeholder without a status, so it always differs
                 // from the new status and is sent.
-                var nodesEntity = nodes.Select(n => new
+                var knownNodes = nodes.Select(n => new
                 {
                     NodeDetails = n,
                     Node = _api.Nodes.Get(n.NodeRef) ?? new Node
@@ -52,7 +52,7 @@ namespace Lorleno.BizTalk.Agent
 
                 // Only nodes whose status changed are returned. When nothing changed, the
                 // iteration yields an empty array.
-                var updatedNodes = nodesEntity.Where(n => n.Node.Status != n.NodeDetails.Status);
+                var updatedNodes = knownNodes.Where(n => n.Node.Status != n.NodeDetails.Status);
 
                 return updatedNodes.Select(n => new Node
                 {

@@ -11,10 +11,10 @@ namespace Lorleno.BizTalk.Agent
 	{
 		private static void InstallService()
 		{
-			using (var transactedInstaller = new ProjectInstaller())
+			using (var installer = new ProjectInstaller())
 			{
 				// assemblypath tells the installer which executable the service runs.
-				transactedInstaller.Context = new InstallContext(string.Empty,
+				installer.Context = new InstallContext(string.Empty,
 					new []
 					{
 						string.Format(
@@ -22,7 +22,7 @@ namespace Lorleno.BizTalk.Agent
 							Assembly.GetExecutingAssembly().Location)
 					});
 
-				transactedInstaller.Install(new Hashtable());
+				installer.Install(new Hashtable());
 			}
 		}
 

@@ -31,7 +31,7 @@ namespace Lorleno.BizTalk.Agent.BizTalk
                 return;
 
             _lastLogTime = DateTime.UtcNow;
-            _log.LogException($"{"An exception occurred while checking the isolated host tracking:"}{Environment.NewLine}{ex.ToString().EscapeFormatting()}");
+            _log.LogException($"An exception occurred while checking the isolated host tracking:{Environment.NewLine}{ex.ToString().EscapeFormatting()}");
         }
 
         protected override void RunIteration()

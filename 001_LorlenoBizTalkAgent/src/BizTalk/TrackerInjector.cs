@@ -214,8 +214,8 @@ namespace Lorleno.BizTalk.Agent.BizTalk
             private readonly RegistryMonitor _serviceMonitor;
             private readonly string _serviceName;
             private readonly TrackerInjector _trackerInjector;
-            private DateTime _lastLogged = DateTime.MinValue;
-            private DateTime _lastLogged2 = DateTime.MinValue;
+            private DateTime _lastConflictLogged = DateTime.MinValue;
+            private DateTime _lastErrorLogged = DateTime.MinValue;
 
             public ServiceMonitor(TrackerInjector trackerInjector, string serviceName)
             {
@@ -252,7 +252,7 @@ namespace Lorleno.BizTalk.Agent.BizTalk
                 // Error logging has its own timestamp, separate from conflict logging, so each
                 // kind is logged at most once per ten minutes; MinValue lets the first one
                 // through.
-                if (DateTime.UtcNow - _lastLogged2 < LogInterval)
+                if (DateTime.UtcNow - _lastErrorLogged < LogInterval)
                 {
                     return;
                 }
@@ -261,7 +261,7 @@ namespace Lorleno.BizTalk.Agent.BizTalk
                 _trackerInjector.Logger.LogException(
                     "An exception {0}occurred during registry changes subscription: {1}",
                     win32Ex == null ? "" : String.Format("(0x{0:X8}) ", win32Ex.NativeErrorCode), ex);
-                _lastLogged2 = DateTime.UtcNow;
+                _lastErrorLogged = DateTime.UtcNow;
             }
 
             private void OnKeyChanged(object sender, EventArgs e)
@@ -273,14 +273,14 @@ namespace Lorleno.BizTalk.Agent.BizTalk
                     return;
                 }
                 _trackerInjector.SetServiceEnvironment(_serviceName);
-                if (DateTime.UtcNow - _lastLogged < LogInterval)
+                if (DateTime.UtcNow - _lastConflictLogged < LogInterval)
                 {
                     return;
                 }
                 _trackerInjector.Logger.LogException(
                     "A conflicting registry change was detected for the {0} service.",
                     _serviceName.EscapeFormatting());
-                _lastLogged = DateTime.UtcNow;
+                _lastConflictLogged = DateTime.UtcNow;
             }
         }
     }

@@ -95,15 +95,12 @@ namespace Lorleno.BizTalk.Agent.Performance
 
         private static IResilientPerformanceCounter Aggregate(IEnumerable<IResilientPerformanceCounter> counters)
         {
-
             var counterArray = counters.ToArray();
             // GroupBy never yields an empty group, so Single always returns the lone counter here.
             if (counterArray.Length <= 1)
                 return counterArray.Single();
 
-            var aggregateCounter =
-                new AggregateResilientPerformanceCounter(counterArray);
-            return aggregateCounter;
+            return new AggregateResilientPerformanceCounter(counterArray);
         }
     }
 }

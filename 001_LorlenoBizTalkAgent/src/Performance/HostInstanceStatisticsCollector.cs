@@ -4,14 +4,14 @@ using System.Linq;
 using System.Threading;
 using Lorleno.Common.Helpers;
 using Lorleno.Sdk;
-using Tuple = System.Tuple<string, System.Collections.Generic.List<Lorleno.Sdk.StatPoint>>;
+using HostInstancePoints = System.Tuple<string, System.Collections.Generic.List<Lorleno.Sdk.StatPoint>>;
 
 namespace Lorleno.BizTalk.Agent.Performance
 {
     /// <summary>
     /// Each element pairs a host instance id with the points gathered for it in one pass.
     /// </summary>
-    public class HostInstanceStatisticsCollector : InstancePerformanceDataCollector<Tuple>
+    public class HostInstanceStatisticsCollector : InstancePerformanceDataCollector<HostInstancePoints>
     {
         private readonly int _interval;
 
@@ -34,7 +34,7 @@ namespace Lorleno.BizTalk.Agent.Performance
             return Collect().SelectMany(x => x.Item2).ToArray();
         }
 
-        private static readonly Dictionary<PerformanceCounterPath, Action<Tuple, float>> Setters = new Dictionary<PerformanceCounterPath, Action<Tuple, float>>
+        private static readonly Dictionary<PerformanceCounterPath, Action<HostInstancePoints, float>> Setters = new Dictionary<PerformanceCounterPath, Action<HostInstancePoints, float>>
         {
             [HostInstanceCounters.MessageAgent.ActiveInstanceCount] = (s, v) => Add(s, v, "lorleno.bts.active-instance-count"),
             [HostInstanceCounters.MessageAgent.DatabaseSize] = (s, v) => Add(s, v, "lorleno.bts.db-size"),
@@ -52,16 +52,16 @@ namespace Lorleno.BizTalk.Agent.Performance
             [HostInstanceCounters.XlangsOrchestrations.ResidentOrchestrations] = (s, v) => Add(s, v, "lorleno.bts.resident-orchestrations"),
         };
 
-        protected override Tuple GetContainer(string instanceName)
+        protected override HostInstancePoints GetContainer(string instanceName)
         {
-            return new Tuple(GetHostInstanceGuid(instanceName).ToString(), new List<StatPoint>());
+            return new HostInstancePoints(GetHostInstanceGuid(instanceName).ToString(), new List<StatPoint>());
         }
 
         /// <summary>
         /// The sleep is in finally, so it runs after the container is returned to the enumeration.
         /// This spaces out the reading of successive instances.
         /// </summary>
-        protected override Tuple Postprocess(Tuple data)
+        protected override HostInstancePoints Postprocess(HostInstancePoints data)
         {
             try
             {
@@ -73,12 +73,12 @@ namespace Lorleno.BizTalk.Agent.Performance
             }
         }
 
-        protected override void SetValue(Tuple data, PerformanceCounterPath path, float value)
+        protected override void SetValue(HostInstancePoints data, PerformanceCounterPath path, float value)
         {
             Setters[path](data, value);
         }
 
-        private static void Add(Tuple data, float value, string statType)
+        private static void Add(HostInstancePoints data, float value, string statType)
         {
             data.Item2.Add(new StatPoint
             {
@@ -116,20 +116,20 @@ namespace Lorleno.BizTalk.Agent.Performance
             return _hostInstancesByName.GetValueOrDefault(name, Guid.Empty);
         }
 
-        private Dictionary<string, Guid> _hostInctancesByName = new Dictionary<string, Guid>();
+        private Dictionary<string, Guid> _btsIdsByHostInstanceName = new Dictionary<string, Guid>();
 
         private Guid GetHostInstanceBtsId(string name)
         {
             name = name.ToLowerInvariant();
 
-            if (_hostInctancesByName.GetValueOrDefault(name, Guid.Empty) == Guid.Empty)
+            if (_btsIdsByHostInstanceName.GetValueOrDefault(name, Guid.Empty) == Guid.Empty)
             {
-                _hostInctancesByName = BizTalkHelper
+                _btsIdsByHostInstanceName = BizTalkHelper
                     .GetHostInstances()
                     .ToDictionary(h => h.Name.ToLowerInvariant(), h => h.Id);
             }
 
-            return _hostInctancesByName.GetValueOrDefault(name, Guid.Empty);
+            return _btsIdsByHostInstanceName.GetValueOrDefault(name, Guid.Empty);
         }
 
         private Dictionary<string, Guid> _hostInstancesByName = new Dictionary<string, Guid>();
