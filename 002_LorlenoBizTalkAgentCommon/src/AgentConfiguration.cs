@@ -48,8 +48,6 @@ namespace Lorleno.BizTalk.Agent.Common
         public int TopologyUpdateInterval { get; set; }
         public bool WatchBizTalkHostEnvironment { get; set; }
 
-
-
         /// <summary>
         /// Returns every readable .conf file. When none can be read, a default localhost
         /// configuration is created instead, so the result is never empty.
@@ -227,12 +225,9 @@ namespace Lorleno.BizTalk.Agent.Common
                 }
 
                 var configFiles = Directory.GetFiles(ConfigDirPath).Where(CheckFileExtension).ToList();
-                // GetFiles already returns full paths, and Path.Combine returns its second
-                // argument unchanged when that argument is rooted. Files that fail to parse come
-                // back null and are dropped.
-                var configurations = configFiles.Select(file => ReadFromXml(Path.Combine(ConfigDirPath, file), log)).Where(configuration => configuration != null).ToArray();
-
-                return configurations;
+                // GetFiles returns full paths. Files that fail to parse come back null and are
+                // dropped.
+                return configFiles.Select(file => ReadFromXml(file, log)).Where(configuration => configuration != null).ToArray();
             }
             catch (Exception e)
             {

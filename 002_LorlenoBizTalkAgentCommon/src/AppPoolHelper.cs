@@ -49,13 +49,11 @@ namespace Lorleno.BizTalk.Agent.Common
         /// </summary>
         public static ISet<string> GetIsolatedHostUsers()
         {
-            var userSids = new HashSet<string>(HostInstanceLogon
+            return new HashSet<string>(HostInstanceLogon
                 .GetIsolatedHostInstanceLogons(Environment.MachineName)
                 .Select(l => l.Logon)
                 .Distinct()
                 .Select(n => new NTAccount(n).Translate(typeof(SecurityIdentifier)).Value));
-
-            return userSids;
         }
 
         public static void RecycleAppPoolsForUsers(ICollection<string> users)

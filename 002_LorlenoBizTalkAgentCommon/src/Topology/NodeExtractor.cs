@@ -93,7 +93,6 @@ namespace Lorleno.BizTalk.Agent.Common.Topology
                 return node.bTwoWay ? "lorleno.bts.send-receive-port" : "lorleno.bts.send-port";
             }
 
-
             return node.bTwoWay ? "lorleno.bts.dynamic-send-receive-port" : "lorleno.bts.dynamic-send-port";
         }
     }

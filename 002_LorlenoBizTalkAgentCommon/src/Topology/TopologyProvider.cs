@@ -58,25 +58,25 @@ namespace Lorleno.BizTalk.Agent.Common.Topology
         public Link[] GetSeparateLinks()
         {
             var links = new List<Link>();
-            foreach (var tuple in _extractors)
+            foreach (var extractor in _extractors)
             {
                 // There is one pause per extractor. With 19 extractors and a 100 ms interval, a
                 // call takes at least 1.9 s. GetTimeStamps behaves the same way.
                 Thread.Sleep(_queryInterval);
-                links.AddRange(tuple.GetSeparateLinks());
+                links.AddRange(extractor.GetSeparateLinks());
             }
             return links.ToArray();
         }
 
         public NodeInfo[] GetTimeStamps()
         {
-            var node = new List<NodeInfo>();
-            foreach (var tuple in _extractors)
+            var timestamps = new List<NodeInfo>();
+            foreach (var extractor in _extractors)
             {
                 Thread.Sleep(_queryInterval);
-                node.AddRange(tuple.GetNodeTimestamps());
+                timestamps.AddRange(extractor.GetNodeTimestamps());
             }
-            return node.ToArray();
+            return timestamps.ToArray();
         }
 
         /// <summary>

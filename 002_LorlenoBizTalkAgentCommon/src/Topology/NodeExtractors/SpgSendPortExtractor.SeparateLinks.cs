@@ -13,15 +13,15 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
         {
             // All send ports are loaded once to pick each port's node kind. Single throws if a
             // link names a missing or duplicated port id.
-            var sps = Context.BtsSendPort.ToArray();
+            var sendPorts = Context.BtsSendPort.ToArray();
             return Context.BtsSpgSendPort.Select(link => new Sdk.Link
             {
-                From = CreateNodeId(GetSendPortType(sps.Single(sp => sp.nID == link.nSendPortID)),
+                From = CreateNodeId(GetSendPortType(sendPorts.Single(sp => sp.nID == link.nSendPortID)),
                     uuid: Context.GetSendPort(link.nSendPortID).uidGUID),
                 To = CreateNodeId("lorleno.bts.send-port-group",
                     uuid: Context.GetSendPortGroup(link.nSendPortGroupID).uidGUID),
                 LinkType = Sdk.LinkType.AttachTo
-            }).Concat(GetContainmentLinks(sps)).ToArray();
+            }).Concat(GetContainmentLinks(sendPorts)).ToArray();
         }
     }
 }
