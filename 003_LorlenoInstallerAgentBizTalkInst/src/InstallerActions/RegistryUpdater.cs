@@ -2,7 +2,6 @@ using System.Linq;
 using System.Management;
 using Lorleno.BizTalk.Agent.Common;
 using Lorleno.Installer.Backend;
-
 using Microsoft.Win32;
 
 namespace Lorleno.Installer.Agent.BizTalk.InstallerActions

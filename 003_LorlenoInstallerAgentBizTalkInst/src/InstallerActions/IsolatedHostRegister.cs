@@ -20,16 +20,16 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
             var variables = ServiceInjectorHelper.GetEnvironmentVariables()
                 .Select(v => v.Split(new[] { '=' }, 2))
                 .ToDictionary(a => a[0], a => a[1]);
-            ISet<string> unknownUsers;
+            ISet<string> usersWithEnvironment;
             ISet<string> isolatedHostUsers = AppPoolHelper.GetIsolatedHostUsers();
-            ISet<string> isolatedHostUserSids = AppPoolHelper.SetEnvironment(isolatedHostUsers, variables, out unknownUsers);
-            // Users that SetEnvironment could not resolve are dropped before tracking is set by
-            // user name.
-            isolatedHostUsers.ExceptWith(unknownUsers);
+            ISet<string> updatedUsers = AppPoolHelper.SetEnvironment(isolatedHostUsers, variables, out usersWithEnvironment);
+            // Users that already own environment entries are dropped, so only the pools of the
+            // others get their profile loading set without a recycle.
+            isolatedHostUsers.ExceptWith(usersWithEnvironment);
 
             try
             {
-                AppPoolHelper.SetAppPoolTracking(isolatedHostUserSids, true);
+                AppPoolHelper.SetAppPoolTracking(updatedUsers, true);
                 AppPoolHelper.SetAppPoolTracking(isolatedHostUsers, false);
             }
             catch (COMException e)

@@ -3,7 +3,6 @@ using System.Linq;
 using System.ServiceProcess;
 using Lorleno.Installer.Backend;
 using Lorleno.Installer.Backend.Helpers;
-
 using Microsoft.Win32;
 
 namespace Lorleno.Installer.Agent.BizTalk.InstallerActions

@@ -50,7 +50,7 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
 				}
 			}
 
-			var config = CreatedOrReadConf();
+			var config = ReadOrCreateConf();
 			config.Host = this._installationData.ServerAddress;
 			config.UserName = this._installationData.WindowsUser.UserName;
 			config.Password = this._installationData.WindowsUser.Password.GetValue();
@@ -92,7 +92,7 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
 			}
 		}
 
-		private static ConfigModel CreatedOrReadConf()
+		private static ConfigModel ReadOrCreateConf()
 		{
 			var configData = AgentConfiguration.ReadFromXml(Path.Combine(AgentConfiguration.ConfigDirPath, "default.conf"), null);
 			// When the reader returns null, only Host gets a default ("localhost").
@@ -126,15 +126,12 @@ namespace Lorleno.Installer.Agent.BizTalk.InstallerActions
 				configData.Password.SetValue(config.Password);
 				configData.Token.SetValue(config.Token);
 				configData.Save();
-
 			}
 			catch (Exception e)
 			{
 				throw new Exception("Cannot save configuration:" + Environment.NewLine + e.Message, e);
 			}
 		}
-
-
 
 		public override string Name => "Configuring the agent";
 	}
