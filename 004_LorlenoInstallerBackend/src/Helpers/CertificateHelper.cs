@@ -185,10 +185,10 @@ namespace Lorleno.Installer.Backend.Helpers
                 return;
             var info = new FileInfo(FindKeyLocation(rsa.CspKeyContainerInfo.UniqueKeyContainerName) + "\\" +
                                     rsa.CspKeyContainerInfo.UniqueKeyContainerName);
-            var fs = info.GetAccessControl();
+            var security = info.GetAccessControl();
             var account = new NTAccount(user);
-            fs.AddAccessRule(new FileSystemAccessRule(account, FileSystemRights.FullControl, AccessControlType.Allow));
-            info.SetAccessControl(fs);
+            security.AddAccessRule(new FileSystemAccessRule(account, FileSystemRights.FullControl, AccessControlType.Allow));
+            info.SetAccessControl(security);
         }
 
         /// <summary>
@@ -206,11 +206,11 @@ namespace Lorleno.Installer.Backend.Helpers
             if (files.Length > 0)
                 return commonPath;
 
-            string appName =
+            string userPath =
                 Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) +
                 "\\Microsoft\\Crypto\\RSA\\";
 
-            string[] directories = Directory.GetDirectories(appName);
+            string[] directories = Directory.GetDirectories(userPath);
 
             if (directories.Length > 0)
             {

@@ -48,12 +48,12 @@ namespace Lorleno.Installer.Backend.Helpers
             TryDeleteFirewallRule(name);
 
             // For example, 8080 and 8090 give "8080-8090", and a single 8080 gives "8080".
-            string portsstr = lastPort.HasValue
+            string ports = lastPort.HasValue
                 ? string.Join("-", firstPort, lastPort.Value)
                 : firstPort.ToString(CultureInfo.InvariantCulture);
 
             RunNetsh(
-                $"advfirewall firewall add rule name=\"{name}\" dir={direction.ToString().ToLower()} localport={portsstr} protocol=tcp action={action.ToString().ToLower()}");
+                $"advfirewall firewall add rule name=\"{name}\" dir={direction.ToString().ToLower()} localport={ports} protocol=tcp action={action.ToString().ToLower()}");
         }
 
         public static void AddFirewallRuleForProgram(string name, FirewallDirection direction, FirewallAction action, string programPath)
@@ -136,16 +136,16 @@ namespace Lorleno.Installer.Backend.Helpers
                 return null;
             }
 
-            var cer = CertificateHelper.GetCertificateByHash(match.Groups[1].Value);
+            var certificate = CertificateHelper.GetCertificateByHash(match.Groups[1].Value);
 
             match = AppIdRegex.Match(output);
 
-            if (cer != null)
+            if (certificate != null)
             {
                 return new Certificate
                 {
-                    Name = cer.ToDisplayName(),
-                    Value = cer,
+                    Name = certificate.ToDisplayName(),
+                    Value = certificate,
                     AppId = match.Success ? Guid.Parse(match.Groups[1].Value) : Guid.Empty
                 };
             }

@@ -10,7 +10,7 @@ namespace Lorleno.Installer.Backend.Helpers
         /// <summary>
         /// Extracts every entry of the zip under the destination, overwriting files already there.
         /// </summary>
-        public static void Unzipfile(Stream source, string destinationPath)
+        public static void UnzipFile(Stream source, string destinationPath)
         {
             using (var archive = new ZipArchive(source, ZipArchiveMode.Read))
             {

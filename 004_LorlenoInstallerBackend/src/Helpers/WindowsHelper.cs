@@ -12,7 +12,7 @@ namespace Lorleno.Installer.Backend.Helpers
             Xp = (5 << 16) | 1,
 
             /// <summary>Windows Vista and Server 2008, 6.0: the first with netsh advfirewall.</summary>
-            Aos = 6 << 16
+            Vista = 6 << 16
         }
     }
 }

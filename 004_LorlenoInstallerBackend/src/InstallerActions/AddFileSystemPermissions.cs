@@ -59,8 +59,8 @@ namespace Lorleno.Installer.Backend.InstallerActions
             WindowsUserHelper.GrantFileSystemRights(_settings.InstallPath, FileSystemRights.FullControl, _accountName);
             WindowsUserHelper.GrantFileSystemRights(_settings.ProgramDataPath, FileSystemRights.FullControl, _accountName);
 
-            // The firewall rule needs both a real port and Windows Aos or later.
-            if (_port != -1 && CommonHelper.GetWindowsVersion() >= WindowsHelper.WindowsVersion.Aos)
+            // The firewall rule needs both a real port and Windows Vista or later.
+            if (_port != -1 && CommonHelper.GetWindowsVersion() >= WindowsHelper.WindowsVersion.Vista)
             {
                 CommonHelper.AddFirewallRuleForPort(FirewallRuleName, FirewallDirection.Out, FirewallAction.Allow, _port);
             }
@@ -73,7 +73,7 @@ namespace Lorleno.Installer.Backend.InstallerActions
         {
             // Same condition as in ActionI, so a rule is deleted only where one could have been
             // added.
-            if (_port != -1 && CommonHelper.GetWindowsVersion() >= WindowsHelper.WindowsVersion.Aos)
+            if (_port != -1 && CommonHelper.GetWindowsVersion() >= WindowsHelper.WindowsVersion.Vista)
             {
                 CommonHelper.DeleteFirewallRule(FirewallRuleName);
             }

@@ -39,18 +39,15 @@ namespace Lorleno.Installer.Backend.InstallerActions
         /// </summary>
         protected internal override void ActionI()
         {
-            var userName=this._userName ?? WindowsUserHelper.LocalSystem.Translate(typeof (NTAccount)).ToString();
-            WindowsUserHelper.GrantFileSystemRights(_path, FileSystemRights.FullControl, userName);
+            WindowsUserHelper.GrantFileSystemRights(_path, FileSystemRights.FullControl, _userName);
         }
 
         protected internal override void RollbackI()
         {
-       
         }
 
         private readonly string _path;
         private readonly string _userName;
-
 
         #endregion
     }

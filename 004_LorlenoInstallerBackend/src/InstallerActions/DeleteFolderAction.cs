@@ -12,7 +12,7 @@ namespace Lorleno.Installer.Backend.InstallerActions
 
         private readonly string _folderPath;
         private bool _actionComplete;
-        private string _tmpPath;
+        private string _backupPath;
 
         #endregion
 
@@ -45,12 +45,12 @@ namespace Lorleno.Installer.Backend.InstallerActions
             }
             // The backup path is a random name in the temp folder, so it does not clash with
             // existing temp folders.
-            _tmpPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetRandomFileName()));
+            _backupPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetRandomFileName()));
             try
             {
                 // If the move fails, the folder is still deleted, with no backup, and rollback
                 // has nothing to put back.
-                FileSystemHelper.MoveDirectory(_folderPath, _tmpPath);
+                FileSystemHelper.MoveDirectory(_folderPath, _backupPath);
                 _actionComplete = true;
             }
             catch
@@ -69,8 +69,8 @@ namespace Lorleno.Installer.Backend.InstallerActions
             // The flag is cleared first so a repeated rollback does not try to move the folder
             // again.
             _actionComplete = false;
-            FileSystemHelper.MoveDirectory(_tmpPath, _folderPath);
-            FileSystemHelper.DeleteDirectory(_tmpPath);
+            FileSystemHelper.MoveDirectory(_backupPath, _folderPath);
+            FileSystemHelper.DeleteDirectory(_backupPath);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Lorleno.Installer.Backend.InstallerActions
             base.DisposeUnmanaged();
             try
             {
-                FileSystemHelper.DeleteDirectory(_tmpPath);
+                FileSystemHelper.DeleteDirectory(_backupPath);
             }
             catch
             {

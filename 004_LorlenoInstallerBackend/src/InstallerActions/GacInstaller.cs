@@ -12,11 +12,6 @@ namespace Lorleno.Installer.Backend.InstallerActions
         #region Fields
 
         private readonly Publish _publish = new Publish();
-
-        #endregion
-
-        #region Fields
-
         private readonly string _assemblyPath;
 
         #endregion

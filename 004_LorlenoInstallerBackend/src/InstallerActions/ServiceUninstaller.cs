@@ -52,10 +52,10 @@ namespace Lorleno.Installer.Backend.InstallerActions
 
             AccountSettings accountSettings = AccountSettings.FromUserName(_user.UserName);
 
-            AppDomainSetup appDomain = new AppDomainSetup();
+            AppDomainSetup setup = new AppDomainSetup();
             // The installer helper runs in a separate domain, which the finally block unloads even
             // when installation fails.
-            AppDomain loader = AppDomain.CreateDomain("loader", null, appDomain);
+            AppDomain loader = AppDomain.CreateDomain("loader", null, setup);
             try
             {
                 ServiceInstallerHelper installer =

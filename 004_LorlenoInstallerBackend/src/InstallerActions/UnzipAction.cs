@@ -30,7 +30,7 @@ namespace Lorleno.Installer.Backend.InstallerActions
             // sourcePath of "files.zip" reads "X.files.zip".
             using (Stream source = _assembly.GetManifestResourceStream($"{_assembly.GetName().Name}.{_sourcePath}"))
             {
-                FileSystemHelper.Unzipfile(source, _destinationPath);
+                FileSystemHelper.UnzipFile(source, _destinationPath);
             }
         }
 

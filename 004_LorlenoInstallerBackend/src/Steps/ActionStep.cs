@@ -72,8 +72,8 @@ namespace Lorleno.Installer.Backend.Steps
 			{
 				return "LORLENO Multi Agent";
 			}
-			var scInfo = Agents[0].AgentInfo;
-			return scInfo.Name + " Agent";
+			var agentInfo = Agents[0].AgentInfo;
+			return agentInfo.Name + " Agent";
 		}
 
 		public void InitScheduler()

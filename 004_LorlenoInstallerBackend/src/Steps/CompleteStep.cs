@@ -44,10 +44,10 @@ namespace Lorleno.Installer.Backend.Steps
 
 		private class ActionError
 		{
-			public ActionError(string name, string descrition)
+			public ActionError(string name, string description)
 			{
 				Name = name;
-				Description = descrition;
+				Description = description;
 			}
 
 			public string Name { get; private set; }

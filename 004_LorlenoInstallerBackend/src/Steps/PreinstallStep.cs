@@ -59,9 +59,9 @@ namespace Lorleno.Installer.Backend.Steps
 			object result;
 			try
 			{
-				var currentItemUrl = new Uri(new Uri(_installationData.ServerAddress), "api/auth");
-				var currentItemClient = new HttpHelper(LorlenoAccountName, LorlenoAccountPassword, -1);
-				result = currentItemClient.Get<object>(currentItemUrl);
+				var authUrl = new Uri(new Uri(_installationData.ServerAddress), "api/auth");
+				var client = new HttpHelper(LorlenoAccountName, LorlenoAccountPassword, -1);
+				result = client.Get<object>(authUrl);
 			}
 			catch (WebException e)
 			{
