@@ -40,7 +40,7 @@ namespace Lorleno.Installer.Controls
 
         public static readonly DependencyProperty RefreshErrorProperty =
             DependencyProperty.Register(
-                "RefreshError", typeof(EventHandler<ErrorEventAgrs>), typeof(AutoCompleteTextBox));
+                "RefreshError", typeof(EventHandler<ErrorEventArgs>), typeof(AutoCompleteTextBox));
 
         public static readonly DependencyProperty TextChangedProperty =
             DependencyProperty.Register(
@@ -102,9 +102,9 @@ namespace Lorleno.Installer.Controls
             set { this.SetValue(CachedGetterProperty, value); }
         }
 
-        public EventHandler<ErrorEventAgrs> RefreshError
+        public EventHandler<ErrorEventArgs> RefreshError
         {
-            get { return (EventHandler<ErrorEventAgrs>)this.GetValue(RefreshErrorProperty); }
+            get { return (EventHandler<ErrorEventArgs>)this.GetValue(RefreshErrorProperty); }
 
             set { this.SetValue(RefreshErrorProperty, value); }
         }
@@ -161,7 +161,7 @@ namespace Lorleno.Installer.Controls
                                 catch (Exception ex)
                                 {
                                     // On failure, items stays null and nothing is added.
-                                    this.RefreshError.Raise(this, new ErrorEventAgrs(ex.Message));
+                                    this.RefreshError.Raise(this, new ErrorEventArgs(ex.Message));
                                 }
                             });
 
@@ -176,7 +176,7 @@ namespace Lorleno.Installer.Controls
                     catch (Exception ex)
                     {
                         // RefreshError is a dependency property, so it is read on the UI thread.
-                        this.Dispatcher.Invoke(() => this.RefreshError.Raise(this, new ErrorEventAgrs(ex.Message)));
+                        this.Dispatcher.Invoke(() => this.RefreshError.Raise(this, new ErrorEventArgs(ex.Message)));
                     }
 
                     this.Dispatcher.Invoke(() => _refreshButton.IsEnabled = true);
@@ -255,16 +255,16 @@ namespace Lorleno.Installer.Controls
             // The match is a case-insensitive substring, and an empty text lists everything. Exact
             // matches are left out. Example: for text "ab" and items "Abc", "ab", "xy", only "abc"
             // is shown, in lower case.
-            var userName = Text == null ? String.Empty : Text.ToLower();
+            var filter = Text == null ? String.Empty : Text.ToLower();
 
-            var ts = _itemSource.Items.ToArray().Select(x => x.ToLower())
-                              .Where(x => String.IsNullOrEmpty(userName) || (x.Contains(userName) & userName != x))
+            var matches = _itemSource.Items.ToArray().Select(x => x.ToLower())
+                              .Where(x => String.IsNullOrEmpty(filter) || (x.Contains(filter) & filter != x))
                               .ToArray();
 
             // Deferred query: each enumeration, such as Any() or the ListBox, builds new item
             // objects.
-            AutoCompleteItems = ts.Select(
-                x => new ListBoxItem { Text = x, Pattern = userName });
+            AutoCompleteItems = matches.Select(
+                x => new ListBoxItem { Text = x, Pattern = filter });
 
             // Focus goes back to the text box on every filter pass, including those caused by
             // background arrivals.

@@ -192,15 +192,15 @@ namespace Lorleno.Installer.Controls
         /// </summary>
         protected Window GetParentWindow()
         {
-            DependencyObject tmp = this.Parent;
+            DependencyObject element = this.Parent;
 
             do
             {
-                tmp = LogicalTreeHelper.GetParent(tmp);
+                element = LogicalTreeHelper.GetParent(element);
             }
-            while (tmp.GetType().BaseType != typeof(Window));
+            while (element.GetType().BaseType != typeof(Window));
 
-            return (Window)tmp;
+            return (Window)element;
         }
 
         /// <summary>

@@ -62,16 +62,16 @@ namespace Lorleno.Installer.Controls.ValidationRules
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
 
-                var frameworkElement = child as T;
-                if (frameworkElement == null)
+                var typedChild = child as T;
+                if (typedChild == null)
                 {
                     foundChild = FindChild<T>(child, childName);
                     if (foundChild != null) break;
                 }
                 else if (!string.IsNullOrEmpty(childName))
                 {
-                    var frameworkElement1 = child as FrameworkElement;
-                    if (frameworkElement1 != null && frameworkElement1.Name == childName)
+                    var frameworkElement = child as FrameworkElement;
+                    if (frameworkElement != null && frameworkElement.Name == childName)
                     {
                         foundChild = (T)child;
                         break;

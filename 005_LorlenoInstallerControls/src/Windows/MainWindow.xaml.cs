@@ -76,12 +76,10 @@ namespace Lorleno.Installer.Controls.Windows
             // keeps its old value and its change handler.
             set
             {
-                var onDeactivateSuccess = true;
-
-                onDeactivateSuccess = onDeactivateSuccess && value.OnActivate();
+                var onActivateSuccess = value.OnActivate();
                 value.Parent.OnActivate();
 
-                if (!onDeactivateSuccess) return;
+                if (!onActivateSuccess) return;
 
                 if (_currentStep != null)
                     ((INotifyPropertyChanged)_currentStep.Parent).PropertyChanged -= OnStepControlPropertyChanged;
@@ -254,12 +252,12 @@ namespace Lorleno.Installer.Controls.Windows
                 // A selector whose deactivation fails stays, as any other step does.
                 if (canNext && curStep is Backend.Steps.SelectorStep)
                 {
-                    var selectorStep = (StepControls.Common.SelectorControl)curStep.Parent;
+                    var selectorControl = (StepControls.Common.SelectorControl)curStep.Parent;
                     Dispatcher.Invoke(new Action(() =>
                     {
                         // Option 0 of the selector loads the install steps; any other option loads
                         // the uninstall steps.
-                        SetSteps(selectorStep.GetSelectedOption() == 0
+                        SetSteps(selectorControl.GetSelectedOption() == 0
                             ? _provider.GetInstallerSteps()
                             : _provider.GetUninstallerSteps());
                     }));

@@ -6,9 +6,9 @@ namespace Lorleno.Installer.Controls
     /// Carries an error message to event handlers. The text can still be replaced after
     /// construction.
     /// </summary>
-    public class ErrorEventAgrs : EventArgs
+    public class ErrorEventArgs : EventArgs
     {
-        public ErrorEventAgrs(string text)
+        public ErrorEventArgs(string text)
         {
             ErrorText = text;
         }
