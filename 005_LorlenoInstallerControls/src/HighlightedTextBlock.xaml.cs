@@ -13,10 +13,10 @@ namespace Lorleno.Installer.Controls
         /// <summary>
         /// The empty default keeps Pattern.ToLower from failing unless null is set explicitly.
         /// </summary>
-        public static readonly DependencyProperty patternProperty =
+        public static readonly DependencyProperty PatternProperty =
             DependencyProperty.Register("Pattern", typeof(String), typeof(HighlightedTextBlock), new PropertyMetadata(""));
 
-        public static readonly DependencyProperty textProperty =
+        public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(String), typeof(HighlightedTextBlock), new PropertyMetadata(""));
 
         public HighlightedTextBlock()
@@ -26,16 +26,16 @@ namespace Lorleno.Installer.Controls
 
         public String Pattern
         {
-            get { return (String)this.GetValue(patternProperty); }
+            get { return (String)this.GetValue(PatternProperty); }
 
-            set { this.SetValue(patternProperty, value); }
+            set { this.SetValue(PatternProperty, value); }
         }
 
         public String Text
         {
-            get { return (String)GetValue(textProperty); }
+            get { return (String)GetValue(TextProperty); }
 
-            set { SetValue(textProperty, value); }
+            set { SetValue(TextProperty, value); }
         }
 
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
@@ -44,7 +44,7 @@ namespace Lorleno.Installer.Controls
 
             // In the list template, Text and Pattern are set separately, so the inlines are
             // rebuilt once for each.
-            if (e.Property == textProperty || e.Property == patternProperty) 
+            if (e.Property == TextProperty || e.Property == PatternProperty) 
             {
                 UpdateTextBoxInlines();
             }

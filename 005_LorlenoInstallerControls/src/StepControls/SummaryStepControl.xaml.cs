@@ -36,9 +36,8 @@ namespace Lorleno.Installer.Controls.StepControls
 
             int n = 0;
 
-            // grayBrush fills the striped rows. greyBrush colours the borders.
-            var grayBrush = new SolidColorBrush(Color.FromRgb(248, 248, 248));
-            var greyBrush = new SolidColorBrush(Color.FromRgb(234, 234, 234));
+            var rowBrush = new SolidColorBrush(Color.FromRgb(248, 248, 248));
+            var borderBrush = new SolidColorBrush(Color.FromRgb(234, 234, 234));
 
             foreach (var item in Step.Data)
             {
@@ -51,7 +50,7 @@ namespace Lorleno.Installer.Controls.StepControls
                 {
                     Child = new TextBlock() { Text = item.Key, Margin = new Thickness(5, 5, 7, 5) },
                     BorderThickness = new Thickness(0, (n == 0) ? 0 : 1, 2, 0),
-                    BorderBrush = greyBrush
+                    BorderBrush = borderBrush
                 };
                 label.SetValue(Grid.ColumnProperty, 0);
                 label.SetValue(Grid.RowProperty, n);
@@ -60,7 +59,7 @@ namespace Lorleno.Installer.Controls.StepControls
                 {
                     Child = new TextBlock() { Text = item.Value, Margin = new Thickness(7, 5, 0, 5) },
                     BorderThickness = new Thickness(0, (n == 0) ? 0 : 1, 0, 0),
-                    BorderBrush = greyBrush
+                    BorderBrush = borderBrush
                 };
                 value.SetValue(Grid.ColumnProperty, 1);
                 value.SetValue(Grid.RowProperty, n);
@@ -68,8 +67,8 @@ namespace Lorleno.Installer.Controls.StepControls
                 // Even rows are shaded (0, 2, 4, ...), so the first row is always shaded.
                 if ((n % 2) == 0)
                 {
-                    label.Background = grayBrush;
-                    value.Background = grayBrush;
+                    label.Background = rowBrush;
+                    value.Background = rowBrush;
                 }
 
                 SummaryTable.Children.Add(label);
