@@ -33,7 +33,7 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
             };
 
             // An orchestration is always contained by its assembly.
-            var relationApp = new Link
+            var assemblyLink = new Link
             {
                 From = CreateNodeId("lorleno.bts.assembly", null, orchestration.nAssemblyID),
                 To = nodeRef,
@@ -45,7 +45,7 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
             {
                 // Only an enlisted orchestration has an admin host, and only then is it also
                 // contained by that host.
-                var relationHost = new Link
+                var hostLink = new Link
                 {
                     From = CreateNodeId("lorleno.bts.host", null, orchestration.nAdminHostID.Value),
                     To = nodeRef,
@@ -55,15 +55,15 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
             
                 node.Links = new[]
                 {
-                    relationApp,
-                    relationHost,
+                    assemblyLink,
+                    hostLink,
                 };
             }
             else
             {
                 node.Links = new[]
                 {
-                    relationApp,
+                    assemblyLink,
                 };
             }
             

@@ -26,16 +26,16 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
 
             // Fetches all transports of the port and picks the primary one in memory. The result
             // is null when no transport is marked primary.
-            var sendHandler = Context.BtsSendPortTransport
+            var primaryTransport = Context.BtsSendPortTransport
                 .Where(Database.DbCondition.Equals("nSendPortID", node.nID))
                 .FirstOrDefault(tr => tr.bIsPrimary);
-            var refs = new List<Sdk.Link>();
+            var links = new List<Sdk.Link>();
             // Only two-way ports get a receive pipeline link, and only when one is set.
             if (node.bTwoWay)
             {
                 if (node.nReceivePipelineID != null)
                 {
-                    refs.Add(new Sdk.Link
+                    links.Add(new Sdk.Link
                     {
                         From = CreateNodeId("lorleno.bts.receive-pipeline", Context.GetPipeline(node.nReceivePipelineID.Value).PipelineID),
                         To = nodeRef,
@@ -45,13 +45,13 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
             }
 
             // The adapter link needs a primary transport that also carries a handler id.
-            if (sendHandler != null)
+            if (primaryTransport != null)
             {
-                if (sendHandler.nSendHandlerID != null)
+                if (primaryTransport.nSendHandlerID != null)
                 {
-                    refs.Add(new Sdk.Link
+                    links.Add(new Sdk.Link
                     {
-                        From = CreateNodeId("lorleno.bts.send-adapter", id: sendHandler.nSendHandlerID.Value),
+                        From = CreateNodeId("lorleno.bts.send-adapter", id: primaryTransport.nSendHandlerID.Value),
                         To = nodeRef,
                         LinkType = Sdk.LinkType.Create
                     });
@@ -60,13 +60,13 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
 
             // The send pipeline and application links are always added, whatever the port's
             // direction or transports.
-            refs.Add(new Sdk.Link
+            links.Add(new Sdk.Link
             {
                 From = CreateNodeId("lorleno.bts.send-pipeline", Context.GetPipeline(node.nSendPipelineID).PipelineID),
                 To = nodeRef,
                 LinkType = Sdk.LinkType.Create
             });
-            refs.Add(new Sdk.Link
+            links.Add(new Sdk.Link
             {
                 From = CreateNodeId("lorleno.bts.application", id: node.nApplicationID),
                 To = nodeRef,
@@ -81,10 +81,10 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
                 Name = node.nvcName,
                 ModificationTime = node.DateModified,
                 Status = GetStatus(node),
-                Links = refs.ToArray(),
+                Links = links.ToArray(),
                 Properties = new Dictionary<string, string>
                 {
-                    { "lorleno.bts.addressable-url", sendHandler != null ? sendHandler.nvcAddress : "" },
+                    { "lorleno.bts.addressable-url", primaryTransport != null ? primaryTransport.nvcAddress : "" },
                     { "lorleno.bts.filter-definition", node.nvcFilter },
                 }
             };
@@ -94,8 +94,7 @@ namespace Lorleno.BizTalk.Agent.Common.Topology.NodeExtractors
         {
             // The node kind comes from GetSendPortType for each port. These ids must match the
             // ones SpgSendPortExtractor builds for group membership.
-            var nodes = Context.BtsSendPort.Select(node => new NodeInfo(CreateNodeId(GetSendPortType(node), uuid: node.uidGUID), node.DateModified, GetStatus(node))).ToArray();
-            return nodes;
+            return Context.BtsSendPort.Select(node => new NodeInfo(CreateNodeId(GetSendPortType(node), uuid: node.uidGUID), node.DateModified, GetStatus(node))).ToArray();
         }
 
         /// <summary>
