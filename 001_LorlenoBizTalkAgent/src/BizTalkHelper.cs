@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using System.Management;
 using Lorleno.BizTalk.Agent.Common;
-using Lorleno.BizTalk.Agent.Common.Containers;
 using Lorleno.BizTalk.Agent.Common.Database.Mgmt;
 using Lorleno.BizTalk.Agent.Common.Topology;
-using System.Runtime.InteropServices;
-using System.Linq.Expressions;
 using Lorleno.Common.Helpers;
 
 namespace Lorleno.BizTalk.Agent
