@@ -222,14 +222,14 @@ namespace Lorleno.Installer.Controls
                 _parentWindow.LocationChanged -= OnParentWindowLocationChanged;
             }
 
-            var parentWindow = _parentWindow = Window.GetWindow(this);
+            _parentWindow = Window.GetWindow(this);
 
-            if (parentWindow == null)
+            if (_parentWindow == null)
             {
                 return;
             }
 
-            parentWindow.LocationChanged += OnParentWindowLocationChanged;
+            _parentWindow.LocationChanged += OnParentWindowLocationChanged;
         }
 
         private void OnParentWindowLocationChanged(Object sender, EventArgs ev)
